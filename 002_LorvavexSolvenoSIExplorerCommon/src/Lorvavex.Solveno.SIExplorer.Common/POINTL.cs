@@ -1,0 +1,9 @@
+namespace Lorvavex.Solveno.SIExplorer.Common
+{
+    public struct POINTL
+    {
+        public int x;
+        public int y;
+
+    }
+}

@@ -1,0 +1,3 @@
+namespace Lorvavex.Solveno.SIExplorer.Common
+{
+}

@@ -1,0 +1,9 @@
+namespace Lorvavex.Solveno.SIExplorer.Common
+{
+    public enum SIRetVal
+    {
+        SIError = -1,
+        SIPartialSuccess = 0,
+        SISuccess = 1
+    };
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Lorvavex.Solveno.SIExplorer.Common
+{
+    [Flags]
+    public enum VIEWPREFS : uint
+    {
+        FMT_NTEOFF = 0x00000001, // Don't display notes in the reports           
+        FMT_METOFF = 0x00000002, // Don't display metric measurements            
+        FMT_ENGOFF = 0x00000004, // Don't display english measurements           
+        FMT_DELOFF = 0x00000008, // Don't display deletions ALWAYS on !          
+        FMT_TAGSOFF = 0x00000020, // Don't display tags                           
+        FMT_OPT_ALPHANUM = 0x00008000, // Boolean option for the U F C spec in sections and master
+        FMT_FORMAT2004 = 0x10000000, // Use 2004 reporting format
+        FMT_USEREV = 0x20000000, // Use Show Revisions checkbox
+        FMT_VIEWFORPRINT = 0x40000000, // Only used in combination with above check box    
+    }
+}
