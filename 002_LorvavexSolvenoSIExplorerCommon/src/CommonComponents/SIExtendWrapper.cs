@@ -1,5 +1,4 @@
 namespace Lorvavex.Solveno.SIExplorer.Common {
-    using Lorvavex.Solveno.SIExplorer.Common.NET;
 
     using System;
     using System.IO;

@@ -11,7 +11,8 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         PIC_GREEN = 79, //         IdentifyColor           79;
         PIC_BLACK = 35, //         BlackColor              35;
         PIC_LTGRN = 96, //         LightGreenColor         96;
-        PIC_PURPLE = 140 //         PurpleColor             140;
+        PIC_PURPLE = 140, //         PurpleColor             140;
+        PIC_NONE = -1 // No colour
 
     }
 }

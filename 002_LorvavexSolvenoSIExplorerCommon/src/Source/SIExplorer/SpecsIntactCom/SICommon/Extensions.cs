@@ -608,7 +608,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return string.Empty;
         }
 
-        public static string QuoteString(string sOrigStr)
+        public static string QuoteString(this string sOrigStr)
         {
             return SurroundString(sOrigStr, "\"");
         }
