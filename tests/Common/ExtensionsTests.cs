@@ -30,7 +30,7 @@ namespace SpecsIntact.Tests.Common
         [Fact]
         public void ValidateFileName_AcceptsPlainNameAndExplainsWhatIsWrong()
         {
-            Assert.Equal(string.Empty, Extensions.ValidateFileName("MYJOB"));
+            Assert.Equal(string.Empty, "MYJOB".ValidateFileName());
             Assert.Equal("Please specify a file name with no file extension.", Extensions.ValidateFileName("MYJOB.SEC"));
             Assert.Equal("Please specify a file name with no file extension.", Extensions.ValidateFileName(string.Empty));
 
@@ -42,7 +42,7 @@ namespace SpecsIntact.Tests.Common
         [Fact]
         public void PathPunctOK_AllowsOnlyTheSpecialPunctuation()
         {
-            Assert.True(Extensions.PathPunctOK(@"C:\sisgml\working\Jobs\My-Job_1 (new) #2"));
+            Assert.True(@"C:\sisgml\working\Jobs\My-Job_1 (new) #2".PathPunctOK());
             Assert.False(Extensions.PathPunctOK(@"C:\sisgml\jobs\it's"));
             Assert.False(Extensions.PathPunctOK(@"C:\sisgml\jobs\a;b"));
         }
@@ -55,6 +55,7 @@ namespace SpecsIntact.Tests.Common
             Assert.Equal("\"a b\"", "\"a b".QuoteString());
             Assert.Equal("\"\"", string.Empty.QuoteString());
             Assert.Null(Extensions.QuoteString(null));
+            Assert.Equal(string.Empty, ((string)null).Denullify());
         }
 
         [Fact]
@@ -81,7 +82,8 @@ namespace SpecsIntact.Tests.Common
         [Fact]
         public void HashtagColor_PassesHexAndNoneThroughAndTranslatesNames()
         {
-            Assert.Equal("0", Extensions.HashtagColor(PictureNumbers.PIC_NONE));
+            Assert.Equal("0", PictureNumbers.PIC_NONE.HashtagColor());
+            Assert.Equal("#ffff69b4", PictureNumbers.HotPink.HashtagColor());
             Assert.Equal("0", Extensions.HashtagColor("0"));
             Assert.Equal("#ff00ff", Extensions.HashtagColor("#ff00ff"));
             Assert.Equal("#ff4169e1", Extensions.HashtagColor("RoyalBlue"));
@@ -151,6 +153,22 @@ namespace SpecsIntact.Tests.Common
             Assert.Equal("Job Name", withData.Attribute("NAME").Value);
             Assert.Equal("MYJOB", withData.Attribute("DATA").Value);
             Assert.Null(Extensions.AddElementWithAttribute("META", "Job Name", null).Attribute("DATA"));
+        }
+
+        [Fact]
+        public void StripTagAndContents_RemovesEachDeletionWithWhatItHolds()
+        {
+            var wrapper = new SIPrntProcWrapper();
+            Assert.Equal("<TAI NAME=\"a\">keep</TAI> end", wrapper.StripTagAndContents("<TAI NAME=\"a\">keep<DEL>gone <DEL>too</DEL></DEL></TAI> end", "<DEL>"));
+            Assert.Equal("a b", wrapper.StripTagAndContents("a <del REV=\"1\">x</del>b", "<DEL>"));
+            Assert.Equal("a <DELX>b</DELX>", wrapper.StripTagAndContents("a <DELX>b</DELX>", "<DEL>"));
+            Assert.Equal("a <DEL>open", wrapper.StripTagAndContents("a <DEL>open", "<DEL>"));
+        }
+
+        [Fact]
+        public void GetDriveTypeFromPath_TellsALocalFolderFromANetworkShare()
+        {
+            Assert.NotEqual(SI_GLOBALS.DRIVE_REMOTE, NativeMethods.GetDriveTypeFromPath(this.folder));
         }
 
         [Fact]

@@ -4,6 +4,9 @@ namespace Lorvavex.Solveno.SIExplorer.Common
     {
         No = 0,
         Inactive = 1,
-        Active = 2
+        Active = 2,
+        nWD = No,         // same as No: not a working directory yet
+        iWD = Inactive,   // same as Inactive
+        WD = Active       // same as Active
     }
 }

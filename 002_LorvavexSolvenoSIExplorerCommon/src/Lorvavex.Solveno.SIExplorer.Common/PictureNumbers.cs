@@ -12,7 +12,14 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         PIC_BLACK = 35, //         BlackColor              35;
         PIC_LTGRN = 96, //         LightGreenColor         96;
         PIC_PURPLE = 140, //         PurpleColor             140;
-        PIC_NONE = -1 // No colour
+        PIC_NONE = -1, // No colour
+        CadetBlueMedium = 41, //     KnownColor.CadetBlue        41;
+        LightSeaGreen = 99, //       KnownColor.LightSeaGreen    99;
+        LightGreenDark = PIC_LTGRN, // same as PIC_LTGRN: KnownColor.LightGreen 96;
+        PaleGreen = 131, //          KnownColor.PaleGreen        131;
+        IndianRedLight = 83, //      KnownColor.IndianRed        83;
+        HotPink = 82, //             KnownColor.HotPink          82;
+        MediumPurple = 112 //        KnownColor.MediumPurple     112;
 
     }
 }

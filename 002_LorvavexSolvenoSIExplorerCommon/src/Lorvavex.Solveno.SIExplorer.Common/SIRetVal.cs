@@ -4,6 +4,10 @@ namespace Lorvavex.Solveno.SIExplorer.Common
     {
         SIError = -1,
         SIPartialSuccess = 0,
-        SISuccess = 1
+        SISuccess = 1,
+        FAIL = SIError,           // same as SIError: returned when the native call fails
+        ERROR_GENERAL = SIError,  // same as SIError
+        OK = SIPartialSuccess,    // same as SIPartialSuccess: callers report "completed for some Sections"
+        WARNING = 2               // no result yet (the callers' starting value)
     };
 }

@@ -14,5 +14,11 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         FMT_FORMAT2004 = 0x10000000, // Use 2004 reporting format
         FMT_USEREV = 0x20000000, // Use Show Revisions checkbox
         FMT_VIEWFORPRINT = 0x40000000, // Only used in combination with above check box    
+        VP_ENGLISH = FMT_METOFF, // same as FMT_METOFF: English project, metric off
+        VP_METRIC = FMT_ENGOFF, // same as FMT_ENGOFF: metric project, English off
+        VP_ALPHANUM = FMT_OPT_ALPHANUM, // same as FMT_OPT_ALPHANUM (0x8000)
+        VP_CSI_CURRENT = FMT_FORMAT2004, // same as FMT_FORMAT2004 (1 << 28, mf2004)
+        VP_REVISIONS = FMT_USEREV, // same as FMT_USEREV
+        VP_PRINT_UOM = FMT_VIEWFORPRINT, // same as FMT_VIEWFORPRINT (new projects: 0x70000002)
     }
 }

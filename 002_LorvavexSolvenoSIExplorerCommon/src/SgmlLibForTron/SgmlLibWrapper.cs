@@ -604,6 +604,22 @@ namespace Lorvavex.Solveno.SIExplorer.Common
 
         #region Print Settings
 
+        /// <summary>
+        /// The file a job's default print settings are kept in.
+        /// </summary>
+        public static string GetDftProjName()
+        {
+            return Defaults.JOBPRINTFILE;
+        }
+
+        /// <summary>
+        /// The file a master's default print settings are kept in.
+        /// </summary>
+        public static string GetDftMstrName()
+        {
+            return Defaults.MSTRPRINTFILE;
+        }
+
         public string GetLastPrintSettingsAsEditorViewSwitches(string sProjName, string sProjPath, ProjectType siProjType = ProjectType.Job)
         {
             // First two switches for editor

@@ -1,5 +1,4 @@
 using Lorvavex.Solveno.SIExplorer.Common;
-using Lorvavex.Solveno.SIExplorer.Common.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lorvavex.Solveno.SIExplorer.Common;
-using Lorvavex.Solveno.SIExplorer.Common.Interfaces;
 using System.IO;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lorvavex.Solveno.SIExplorer.Common;
-using Lorvavex.Solveno.SIExplorer.Common.Interfaces;
 using System.IO;
 using System.Collections.ObjectModel;
 using System.Net;

@@ -4,7 +4,6 @@ using Lorvavex.Solveno.SIExplorer.WPFView.Helpers;
 using Lorvavex.Solveno.SIExplorer.Data;
 using Microsoft.Win32;
 using Lorvavex.Solveno.SIExplorer.Common;
-using Lorvavex.Solveno.SIExplorer.Common.Settings;
 
 namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 {

@@ -14,7 +14,6 @@ using Microsoft.Win32;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
 using Lorvavex.Solveno.SIExplorer.WPFView.Helpers;
-using Xceed.Wpf.Toolkit;
 using FrameworkR = System.Windows.FrameworkElement;
 using System.Reflection;
 using System.Runtime.Caching;
@@ -22,7 +21,6 @@ using Lorvavex.Solveno.SIExplorer.WPFView.Helpers.AutoUpdate;
 using Lorvavex.Solveno.SIExplorer.WPFView.Helpers.Internet;
 using SpecsIntact.Views;
 using System.Windows.Threading;
-using Microsoft.Xaml.Behaviors;
 using Lorvavex.Solveno.SIExplorer.Data.Tailoring;
 
 #endregion

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Caching;
 using System.Windows;
-using Xceed.Wpf.Toolkit;
 
 namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 {

@@ -1,4 +1,3 @@
-using Microsoft.Xaml.Behaviors.Core;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
 using Lorvavex.Solveno.SIExplorer.WPFView.BehaviorDragDrop;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using Lorvavex.Solveno.SIExplorer.Common;
-using Lorvavex.Solveno.SIExplorer.WPFView.Common;
 
 namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 {

@@ -3,7 +3,6 @@ using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
 using Lorvavex.Solveno.SIExplorer.FrontEndDataServices;
 using Lorvavex.Solveno.SIExplorer.WPFView.Enum;
-using Lorvavex.Solveno.SIExplorer.WPFView.Extensions;
 using Lorvavex.Solveno.SIExplorer.WPFView.Utilities;
 using Lorvavex.Solveno.SIExplorer.WPFView.ViewModels.Services;
 using Lorvavex.Solveno.SIExplorer.WPFView.Views;

@@ -14,7 +14,6 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
     using System.Windows.Forms;
     using Lorvavex.Solveno.SIExplorer.Common;
     using Lorvavex.Solveno.SIExplorer.Data;
-    using Xceed.Wpf.Toolkit;
     using MessageBox = System.Windows.MessageBox;
     using MessageBoxButton = System.Windows.MessageBoxButton;
     using MessageBoxImage = System.Windows.MessageBoxImage;

@@ -73,7 +73,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
-        public static void CreateDirectory(string path)
+        public static void CreateDirectory(this string path)
         {
             try
             {
@@ -152,7 +152,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
-        public static bool IsFolderEmpty(string path)
+        public static bool IsFolderEmpty(this string path)
         {
             return !Directory.EnumerateFileSystemEntries(path).Any();
         }
@@ -162,7 +162,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
-        public static bool DeleteDirectory(string path, bool recycle = true)
+        public static bool DeleteDirectory(this string path, bool recycle = true)
         {
             bool success = false;
             try
@@ -387,7 +387,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return result;
         }
 
-        public static XElement AddElementWithAttribute(string element, string attributeName, object value)
+        public static XElement AddElementWithAttribute(this string element, string attributeName, object value)
         {
             XElement result = null;
             if (value == null)
@@ -405,7 +405,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return result;
         }
 
-        public static List<XElement> GetElement(string path, string element, bool bStripDeletions = false)
+        public static List<XElement> GetElement(this string path, string element, bool bStripDeletions = false)
         {
             string xmlString = string.Empty;
             string docString = string.Empty;
@@ -462,7 +462,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
 
         #region Color preparation methods
 
-        public static string HashtagColor(PictureNumbers picNumber)
+        public static string HashtagColor(this PictureNumbers picNumber)
         {
             if (picNumber == PictureNumbers.PIC_NONE)
             {
@@ -481,7 +481,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         /// </summary>
         /// <param name="knownColorName"></param>
         /// <returns></returns>
-        public static string HashtagColor(string knownColorName)
+        public static string HashtagColor(this string knownColorName)
         {
             string color = string.Empty;
             if (knownColorName.StartsWith("#") || knownColorName == "0")
@@ -521,7 +521,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return nullTerminatedStrings;
         }
 
-        public static string ToNullTerminatedString(string a = "", string b = "")
+        public static string ToNullTerminatedString(this string a, string b = "")
         {
             int compare = string.Compare(a, b);
             if (!string.IsNullOrWhiteSpace(b))
@@ -598,7 +598,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return false;
         }
 
-        public static string Denullify(string sOrigStr)
+        public static string Denullify(this string sOrigStr)
         {
             if (sOrigStr != null)
             {
@@ -643,13 +643,13 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         #endregion Conversion/Evaluation of strings
 
         #region File properties and attributes
-        public static void SetFileReadOnly(string path, bool isReadOnly)
+        public static void SetFileReadOnly(this string path, bool isReadOnly)
         {
             FileInfo fileInfo = new FileInfo(path);
             fileInfo.IsReadOnly = isReadOnly;
         }
 
-        public static bool IsFileReadOnly(string path)
+        public static bool IsFileReadOnly(this string path)
         {
             if (File.Exists(path))
             {
@@ -675,7 +675,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         #endregion File properties and attributes
 
         #region General File and Path Utilities
-        public static string ValidateFileName(string testName)
+        public static string ValidateFileName(this string testName)
         {
             string result = string.Empty;
             string invalidList = string.Empty;
@@ -704,7 +704,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return result;
         }
 
-        public static bool PathPunctOK(string sPath)
+        public static bool PathPunctOK(this string sPath)
         {
             const string CSZSPECIALPUNCTUATION = @"\:_-. !()&#$[]{}";
             bool bRet = true;
