@@ -176,7 +176,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 {
                     bool bRunAudit = false;
                     ISectionRepository sRepo = new SectionRepository();
-                    proj.Sections = sRepo.GetPullTbl(proj.SectionsPath, out bRunAudit); // get even if audit failed
+                    proj.Sections = sRepo.GetPullTbl(proj.SectionsPath, ref bRunAudit); // get even if audit failed
                 }
                 sections = proj.Sections.ToNullTerminatedString(section => section.Name);
                 string others = CNULLSTR + CNULLSTR; //always 2 here
@@ -248,7 +248,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 					pFormat.Type = -1;
 
 					// hook up new pdf printing functionality
-					bRetVal = printjobWrapper.PrintSIFile(Common.Extensions.GetMainWindowHandle(), Defaults.printInfo, pFormat);
+					bRetVal = printjobWrapper.PrintSIFile(Common.Extensions.GetMainWindowHandle(), Defaults.printInfo, pFormat, Path.GetDirectoryName(sFilePath));
 					if(bRetVal == true && IsSIPDFPrinter())
 					{
 						SIExtendWrapper si = new SIExtendWrapper();
@@ -576,7 +576,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 		{
 			string sRetVal = string.Empty;
 			SIExtendWrapper ex = new SIExtendWrapper();
-			ex.CheckForPStillFonts(hWnd, out sRetVal, false, bForceCopy);
+			ex.CheckForPStillFonts(hWnd, ref sRetVal, false, bForceCopy);
 			return sRetVal;
 		}
 
@@ -742,7 +742,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 				parms = parms.Trim();
 
 				// run distill if call above succeeded
-				if (siExt.PStillFile(parms, out sOut))
+				if (siExt.PStillFile(parms, ref sOut))
 				{
 					if (File.Exists(sOutPutPDFFile))
 					{

@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Xml.Linq;
+using Extensions = Lorvavex.Solveno.SIExplorer.Common.Extensions;
 
 namespace Lorvavex.Solveno.SIExplorer.Data
 {

@@ -87,7 +87,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             var query = from d in Defaults.DefaultIconColors
                         join s in iconColorRegistrySettings on d.Key equals s.Item1 into ds
                         from s in ds.DefaultIfEmpty()
-                        select new { d.Key, value = s?.Item1 == null ? d.Value : s.Item2.ToString() };
+                        select new { d.Key, Value = s?.Item1 == null ? d.Value : s.Item2.ToString() };
             settings.IconColors = new Dictionary<string, string>();
             foreach (var kvp in query)
             {

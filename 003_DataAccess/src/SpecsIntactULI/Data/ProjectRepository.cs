@@ -185,7 +185,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 if (checkDisconnected)
                 {
                     //Check our whole list of (2500 or so) master names to find disconnected Masters
-                    ReadOnlyCollection<Master> allMasters = masterRepository.GetAllOffLine();
+                    List<Master> allMasters = masterRepository.GetAllOffLine();
 
                     //Then we check any project with this name
                     isDuplicate = allMasters.Any(y => y.Name == name);

@@ -21,7 +21,6 @@ using Lorvavex.Solveno.SIExplorer.WPFView.Helpers.AutoUpdate;
 using Lorvavex.Solveno.SIExplorer.WPFView.Helpers.Internet;
 using SpecsIntact.Views;
 using System.Windows.Threading;
-using Lorvavex.Solveno.SIExplorer.Data.Tailoring;
 
 #endregion
 

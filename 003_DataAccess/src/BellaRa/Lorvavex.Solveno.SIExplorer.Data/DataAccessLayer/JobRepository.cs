@@ -217,7 +217,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 job.Sections = pullTable;
             }
 
-            job.EditorSectionSwitches = GetSwitches(job);
+            job.EditorSectionSwitches = GetSwitches(job, true);
 
             DeserializeExtendedProperties(job);
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
-using Lorvavex.Solveno.SIExplorer.Data.Document;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO;
