@@ -1,4 +1,11 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using Lorvavex.Solveno.SIExplorer.Common;
+using Lorvavex.Solveno.SIExplorer.Data;
+using Lorvavex.Solveno.SIExplorer.WPFView.ViewModels;
 
 namespace Lorvavex.Solveno.SIExplorer
 {
@@ -22,9 +29,7 @@ namespace Lorvavex.Solveno.SIExplorer
 
             this.InitializeComponent();
 
-            // DataContext: MainWindowViewModel. Its files are not built yet (the NotYetBuilt list of
-            // SpecsIntact.csproj); once they are, set it here:
-            // this.DataContext = new WPFView.ViewModels.MainWindowViewModel();
+            this.DataContext = new MainWindowViewModel();
         }
 
         #region Public Methods
@@ -35,6 +40,98 @@ namespace Lorvavex.Solveno.SIExplorer
         public static MainWindow GetInstance()
         {
             return instance;
+        }
+
+        /// <summary>
+        /// Puts the columns of the section list in the order that the column settings name them
+        /// ("Name,130,Job Title,350,..."; the defaults of the list kind key when there are none).
+        /// A column is known by its header; columns the settings do not name follow the others.
+        /// </summary>
+        public void SetColumnOrder(string key, string columnSettings)
+        {
+            if (string.IsNullOrEmpty(columnSettings))
+            {
+                Defaults.DefaultFrontEndColumns.TryGetValue(key, out columnSettings);
+            }
+
+            List<string> names = (columnSettings ?? string.Empty).Split(',').Where((item, index) => index % 2 == 0).ToList();
+            List<DataGridColumn> ordered = this.dataGridRightSide.Columns
+                .OrderBy(column => names.Contains(column.Header as string) ? names.IndexOf(column.Header as string) : int.MaxValue)
+                .ToList();
+
+            for (int i = 0; i < ordered.Count; i++)
+            {
+                ordered[i].DisplayIndex = i;
+            }
+        }
+
+        /// <summary>
+        /// Adds files dropped or pasted from outside SpecsIntact to a Job or Master: their Sections (.sec) and
+        /// SI Documents are checked for MasterFormat conflicts, an existing file is overwritten only when the
+        /// user agrees, the files are copied into the project's Sections folder, and the project is shown again.
+        /// </summary>
+        /// <param name="files">Full paths of the files.</param>
+        /// <param name="projType">"Job" or "Master".</param>
+        /// <param name="projName">Name of the Job or Master.</param>
+        /// <param name="sectPath">Sections folder of the Job or Master.</param>
+        /// <param name="dropTarget">Tree item the files were dropped on; null: the selected tree item.</param>
+        public void AddFilesFromExternalDrop(string[] files, string projType, string projName, string sectPath, TreeItem dropTarget)
+        {
+            MainWindowViewModel viewModel = (MainWindowViewModel)this.DataContext;
+            SectionRepository sectionRepository = new SectionRepository();
+            bool usesCurrentMF = viewModel.SelectedProject == null || viewModel.SelectedProject.CSIFormatCurrent;
+            bool? overwriteAll = null;
+
+            foreach (IGrouping<string, string> folder in files.GroupBy(Path.GetDirectoryName))
+            {
+                List<Section> sections = folder
+                    .Select(file => Path.GetExtension(file).ToLower() == ".sec"
+                        ? new Section { Name = Path.GetFileNameWithoutExtension(file), Type = SectionTypes.SECTION_FILE }
+                        : new Section { Name = Path.GetFileName(file), Type = SectionTypes.OTHER_FILE_TYPE })
+                    .Where(section => sectionRepository.IsValidSectionNameOrPossibleSIDocument(section.Name))
+                    .ToList();
+
+                sections = viewModel.CheckSectionsforMFConflicts(sections, projType, projName, sectPath, usesCurrentMF);
+                if (sections == null)
+                {
+                    return;
+                }
+
+                foreach (Section section in sections)
+                {
+                    string fileName = section.Name + (section.Type == SectionTypes.SECTION_FILE ? ".sec" : string.Empty);
+                    string toPath = sectionRepository.FixPath(sectPath, fileName, projType);
+                    section.Action = "Add";
+                    if (File.Exists(toPath))
+                    {
+                        bool overwrite = overwriteAll ?? false;
+                        if (!overwriteAll.HasValue)
+                        {
+                            KeyValuePair<bool, bool> answer = viewModel.ConfirmOverwriteWindow(section.Name, "Folder", folder.Key, Path.Combine(folder.Key, fileName),
+                                projType, projName, toPath, true, sections.Count > 1, section.Type == SectionTypes.SECTION_FILE ? "Section" : "SI Document");
+                            overwrite = answer.Key;
+                            overwriteAll = answer.Value ? (bool?)overwrite : null;
+                        }
+
+                        section.Action = overwrite ? "Overwrite" : string.Empty;
+                    }
+                }
+
+                if (projType == "Master")
+                {
+                    new MasterRepository().AddSections(sections, "Folder", folder.Key, folder.Key, projType, projName, sectPath);
+                }
+                else
+                {
+                    new JobRepository().AddSections(sections, "Folder", folder.Key, folder.Key, projType, projName, sectPath);
+                }
+            }
+
+            TreeItem project = (dropTarget ?? viewModel.SelectedTreeItem)?.LevelOneAncestorOrSelf;
+            if (project != null)
+            {
+                viewModel.LoadTreeItem(project.Path);
+            }
         }
 
         #endregion

@@ -25,6 +25,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         private string iniFolderPath;
         private string backupDirPath;
         private string lastUsedPrinter;
+        private string fullSearchTerm = string.Empty;
         private string templatesFolderPath;
         private string userName;
         private bool hideButtonsText = false;
@@ -252,6 +253,20 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 if (lastUsedPrinter == value) return;
                 lastUsedPrinter = value;
                 RaisePropertyChanged("LastUsedPrinter");
+            }
+        }
+
+        /// <summary>
+        /// The last term searched for in the Sections (FrontEnd Settings "LastSearch")
+        /// </summary>
+        public string FullSearchTerm
+        {
+            get => fullSearchTerm;
+            set
+            {
+                if (fullSearchTerm == value) return;
+                fullSearchTerm = value;
+                RaisePropertyChanged("FullSearchTerm");
             }
         }
 

@@ -21,8 +21,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView
         {
             this.mappings = new Dictionary<Type, Type>
             {
-                // One entry per dialog view model and its window, e.g.
-                // { typeof(ViewModels.ConnectMastersViewModel), typeof(Views.ConnectMastersView) },
+                // One entry per dialog view model and its window.
+                { typeof(ViewModels.ConnectMastersViewModel), typeof(Views.ConnectMastersView) },
             };
         }
 

@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
 using Lorvavex.Solveno.SIExplorer.WPFView.Helpers;
-using Lorvavex.Solveno.SIExplorer.WPFView.Services;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -17,9 +17,6 @@ using Lorvavex.Solveno.SIExplorer.WPFView.Helpers;
 using FrameworkR = System.Windows.FrameworkElement;
 using System.Reflection;
 using System.Runtime.Caching;
-using Lorvavex.Solveno.SIExplorer.WPFView.Helpers.AutoUpdate;
-using Lorvavex.Solveno.SIExplorer.WPFView.Helpers.Internet;
-using SpecsIntact.Views;
 using System.Windows.Threading;
 
 #endregion
@@ -307,7 +304,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         private void EmailItems()
         {
-            this.backgroundworkerReleaseContextMenu = new BackgroundWorker();
+            backgroundworkerReleaseContextMenu = new BackgroundWorker();
             backgroundworkerReleaseContextMenu.DoWork += new DoWorkEventHandler(BackgroundworkerReleaseContextMenu_DoWork);
             UIHelper.SetBusyState();
 

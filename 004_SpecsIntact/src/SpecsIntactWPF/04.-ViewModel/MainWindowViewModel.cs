@@ -387,7 +387,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         break;
                 }
 
-                Project proj = node.BaseType == "Master" ? masterRepository.GetMaster(node.Name) : jobRepository.GetByNameandPath(node.Name, node.Path, bLoadSections);
+                Project proj = node.BaseType == "Master" ? (Project)masterRepository.GetMaster(node.Name) : jobRepository.GetByNameandPath(node.Name, node.Path, bLoadSections);
                 SelectedProject = proj;
 
                 if ((SelectedProject.Title != null) && SelectedProject.Title.Contains("ERROR:"))
@@ -823,6 +823,64 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 //CR - need to refresh in case someone disconnected a master!
                 LoadMasterTreeItems();
                 ReloadWindow(child, true);
+            }
+        }
+
+        /// <summary>
+        /// Loads the Backup and Restore window; on its Restore tab for a downloaded UFGS Master (restored at once)
+        /// or for a Master archive already on this computer. Reloads the tree after a restore when reloadTree is set.
+        /// </summary>
+        public void LoadBackupRestoreWindow(bool reloadTree, bool isUFGSdownload, bool isArchiveMasterRestoreOnly)
+        {
+            UIHelper.SetBusyState();
+            BackupRestoreViewModel vm = new BackupRestoreViewModel();
+            vm.IsUFGSdownload = isUFGSdownload;
+            vm.IsArchiveMasterRestoreOnly = isArchiveMasterRestoreOnly;
+
+            TreeItem child = SelectedTreeItem;
+            dialogService.ShowDialog(this, vm);
+            if (reloadTree && vm.WindowCloseResult == true && vm.SelectedTabIndex == 3)
+            {
+                // a restored Job or Master joins the tree
+                LoadTreeItems();
+                ReloadWindow(child, true);
+            }
+        }
+
+        /// <summary>
+        /// Loads the Tailor Sections window for the selected Job or Master: for all its Sections (p null), the selected
+        /// Sections ("Sections"), or the Sections just added or overwritten ("Add Sections", "Overwrite").
+        /// </summary>
+        public void LoadTailoringSectionsWindow(string p)
+        {
+            UIHelper.SetBusyState();
+            TreeItem child = CurrentProjectTreeItem;
+            if (child != null)
+            {
+                if (p == null)
+                {
+                    MemoryCache.Default.Remove("addedSections");
+                }
+                else if (p == "Sections")
+                {
+                    MemoryCache.Default.Set("addedSections", rightSideSelectedSections.Select(s => s.ToTreeitem()).ToList(), DateTimeOffset.MaxValue);
+                }
+
+                WindowParameterPasser wp = new WindowParameterPasser();
+                wp.ApplicationSettings = applicationSettings;
+                wp.BtnClicked = p;
+                wp.JoborMaster = child.BaseType;
+                wp.JoborMasterName = child.Name;
+                wp.JoborMasterPath = child.Path;
+
+                TailorSectionsViewModel vm = new TailorSectionsViewModel();
+                vm.ParameterInfo(wp);
+                dialogService.ShowDialog(this, vm);
+                MemoryCache.Default.Remove("addedSections");
+                if (vm.WindowCloseResult == true)
+                {
+                    ReloadWindow(child, true);
+                }
             }
         }
         #endregion load windows

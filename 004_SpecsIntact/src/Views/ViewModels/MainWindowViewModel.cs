@@ -15,7 +15,6 @@ using MessageBoxButton = System.Windows.MessageBoxButton;
 
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
-using Lorvavex.Solveno.SIExplorer.WPFView.Services;
 
 #endregion
 

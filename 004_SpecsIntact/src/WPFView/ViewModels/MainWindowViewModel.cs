@@ -507,7 +507,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 {
                     foreach (var item in bJobs ? ListofJobsAndMasters.First().Children : ListofJobsAndMasters.Skip(1).First().Children)
                     {
-                        Project project = (bJobs ? item.ToJob() : item.ToMaster());
+                        Project project = (bJobs ? (Project)item.ToJob() : item.ToMaster());
 
                         project.DisplayContract = item.Contract;
 

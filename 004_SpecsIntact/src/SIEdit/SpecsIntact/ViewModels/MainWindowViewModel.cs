@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
-using Lorvavex.Solveno.SIExplorer.WPFView.Controls;
 using Lorvavex.Solveno.SIExplorer.WPFView.ViewModels;
 using Lorvavex.Solveno.SIExplorer.WPFView.Views;
 

@@ -1,6 +1,5 @@
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
-using Lorvavex.Solveno.SIExplorer.WPFView.BehaviorDragDrop;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,10 +1,6 @@
 using Microsoft.Win32;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
-using Lorvavex.Solveno.SIExplorer.FrontEndDataServices;
-using Lorvavex.Solveno.SIExplorer.WPFView.Enum;
-using Lorvavex.Solveno.SIExplorer.WPFView.Utilities;
-using Lorvavex.Solveno.SIExplorer.WPFView.ViewModels.Services;
 using Lorvavex.Solveno.SIExplorer.WPFView.Views;
 using System;
 using System.Collections.Generic;
@@ -17,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.XPath;
 using Color = System.Windows.Media.Color;
-using Command = Lorvavex.Solveno.SIExplorer.WPFView.Utilities.Command;
 
 namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 {
@@ -847,6 +842,27 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     CopyFilesToClipBoard();
                 }
                 , new KeyGesture(Key.C, ModifierKeys.Control)));
+            }
+        }
+
+        /// <summary>
+        /// Shows the help topic the command names (a ContextHelpID name or number); the main help topic otherwise.
+        /// </summary>
+        public void ShowHelp(string helpTopic)
+        {
+            ContextHelpID helpId;
+            if (!Enum.TryParse(helpTopic, out helpId))
+            {
+                helpId = ContextHelpID.HELPIDMAIN;
+            }
+
+            try
+            {
+                this.helpRepository.ShowHelp(this.dialogService.GetWindowHandle(this), helpId);
+            }
+            catch (Exception ex)
+            {
+                this.dialogService.ShowMessageBox(this, ex.Message, "Error Showing Help", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         #endregion CommandMethods

@@ -14,11 +14,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
     using System.Windows;
     using System.Windows.Automation;
 
-    using DisplayChangeKeys;
     using Lorvavex.Solveno.SIExplorer.Common;
     using Lorvavex.Solveno.SIExplorer.Data;
     using Lorvavex.Solveno.SIExplorer.WPFView;
-    using Lorvavex.Solveno.SIExplorer.WPFView.ReportViewer;
     using TaskDialogInterop;
     using Microsoft.Win32;
     #endregion
@@ -619,5 +617,47 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             }
         }
         #endregion Remove
+
+        #region Save to XML and Renumber
+        /// <summary>
+        /// Saves the Sections of the selected Job or Master (bProject), or the selected Sections, in XML format.
+        /// </summary>
+        public void LoadSaveXML(bool bProject = true)
+        {
+            if (this.SelectedProject != null)
+            {
+                TreeItem PathToReload = SelectedTreeItem;
+                List<Section> selSections = GetSelectedOrAllSections(bProject, true, false);
+                if (this.ConfirmHits("Confirm Selections for Saving to XML Format", "Are you sure you want to save the Sections listed below in XML format?", ref selSections, null,
+                        false, bProject ? ContextHelpID.PROJSAVEXML : ContextHelpID.SISECSAVEXML) == ConfirmSelections.OK && selSections.Count > 0)
+                {
+                    UIHelper.SetBusyState();
+                    List<Section> failedSections = selSections.Where(s => !this.sectionRepository.ConvertSectionToXMLFormat(this.SelectedProject, s)).ToList();
+                    if (failedSections.Count > 0)
+                    {
+                        this.dialogService.ShowMessageBox(this, "SpecsIntact was unable to save the following Sections in XML format:\n" + string.Join("\n", failedSections.Select(s => s.Name)), "Sections Not Saved", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
+                    ReloadWindow(PathToReload, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Renumbers the selected Sections of the selected Job or Master.
+        /// </summary>
+        public void LoadRenumberSections()
+        {
+            if (this.SelectedProject != null && this.rightSideSelectedSections != null && this.rightSideSelectedSections.Count > 0)
+            {
+                UIHelper.SetBusyState();
+                TreeItem PathToReload = SelectedTreeItem;
+                if (this.sectionRepository.RenumberSections(this.SelectedProject.SectionsPath, this.SelectedProject.ProcessedFilesPath, this.rightSideSelectedSections) < 0)
+                {
+                    this.dialogService.ShowMessageBox(this, "We apologize, but SpecsIntact was unable to renumber the selected Sections.  If this problem recurs, please contact SpecsIntact support.", "Error Renumbering Sections", MessageBoxButton.OK, MessageBoxImage.Hand);
+                }
+                ReloadWindow(PathToReload, true);
+            }
+        }
+        #endregion Save to XML and Renumber
     }
 }

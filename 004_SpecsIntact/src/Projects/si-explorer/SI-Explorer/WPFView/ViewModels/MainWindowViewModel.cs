@@ -604,6 +604,36 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 					}
         }
 
+        private void ColorSectionFileMethod()
+        {
+            // ColorSectionFile colours the files of the selected file's kind; a Job or Master listed as a file takes the folder colour.
+            if (SelectedSection == null || Sections == null)
+            {
+                return;
+            }
+
+            if (SelectedSection.Type == SectionTypes.FDE)
+            {
+                SelectedFolderColor = ColorSectionFile;
+                return;
+            }
+
+            var iconColorKeys = new Dictionary<string, string>
+            {
+                { "Section", "SectionsRGB" }, { "Other", "OtherDocsRGB" }, { "PDF", "PDFFilesRGB" }, { "Print", "PrintFilesRGB" },
+                { "Report", "ReportsRGB" }, { "Table of Contents", "TableContentsRGB" }, { "Word", "WordDocsRGB" }, { "Exported", "ExportedFilesRGB" }
+            };
+            string typeName = SelectedSection.SectionTypeName;
+            string selectedColor = ColorSectionFile.HashtagColor();
+
+            applicationSettingRepository.SaveSingleSetting(iconColorKeys[typeName], selectedColor);
+            ApplicationSetting.IconColors[iconColorKeys[typeName]] = selectedColor;
+            foreach (Section sec in Sections.Where(y => y.SectionTypeName == typeName))
+            {
+                sec.SectionColor = selectedColor;
+            }
+        }
+
         private void SelectedSectionItemsList(object p)
         {
             rightSideSelectedSections = new List<Section>();
