@@ -6,6 +6,7 @@ using Xunit;
 
 namespace SpecsIntact.Tests.Common
 {
+    [Collection("Registry")]
     public class RegistryAndLogTests : IDisposable
     {
         private readonly string sub = "Tests" + Guid.NewGuid().ToString("N");
@@ -45,9 +46,6 @@ namespace SpecsIntact.Tests.Common
             Assert.Null(this.registry.GetSingleKeyValueOrDefault(this.Hive, "Missing"));
             Assert.Equal(string.Empty, this.registry.ReadOurRegistryString(this.sub, "Settings", "Missing"));
             Assert.Empty(this.registry.GetKey(this.Hive));
-
-            this.registry.ModifyKey(this.Hive, "Name", "x", RegistryValueKind.String);
-            Assert.False(this.registry.CheckIfHiveExists(this.Hive));
 
             this.registry.AddIfNotExists(this.Hive);
             Assert.True(this.registry.CheckIfHiveExists(this.Hive));

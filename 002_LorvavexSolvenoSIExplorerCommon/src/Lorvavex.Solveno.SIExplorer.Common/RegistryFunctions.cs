@@ -139,17 +139,11 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         }
 
         /// <summary>
-        /// Changes the value of keyName in an existing hive; nothing is written when the hive does not exist.
+        /// Changes the value of keyName in the hive, creating the hive when needed.
         /// </summary>
         public void ModifyKey(string hive, string keyName, object value, RegistryValueKind kind)
         {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(hive, true))
-            {
-                if (key != null)
-                {
-                    key.SetValue(keyName, value, kind);
-                }
-            }
+            this.AddNewKeyAndValue(hive, keyName, value, kind);
         }
 
         /// <summary>

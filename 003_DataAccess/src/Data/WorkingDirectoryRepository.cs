@@ -75,7 +75,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 }
                 if (!string.IsNullOrEmpty(defaultUnavailable))
                 {
-                    var workingDirectory = returnWorkingDirectories.First(y => y.Path == defaultUnavailable);
+                    var workingDirectory = returnWorkingDirectories.FirstOrDefault(y => y.Path == defaultUnavailable);
                     if (workingDirectory != null)
                     {
                         workingDirectory.IsDefaultUnavailable = true;
@@ -129,7 +129,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     wd.IsUnavailable = false;
                     if (wd.IsDefaultUnavailable)
                     {
-                        var defaultDirectory = wdList.First(y => y.IsDefaultDirectory == true);
+                        var defaultDirectory = wdList.FirstOrDefault(y => y.IsDefaultDirectory == true);
                         if (defaultDirectory != null)
                             defaultDirectory.IsDefaultDirectory = false;
                         wd.IsDefaultDirectory = true;
