@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
+using Lorvavex.Solveno.SIExplorer.WPFView;
 using Lorvavex.Solveno.SIExplorer.WPFView.ViewModels;
 
 namespace Lorvavex.Solveno.SIExplorer
@@ -29,7 +30,9 @@ namespace Lorvavex.Solveno.SIExplorer
 
             this.InitializeComponent();
 
-            this.DataContext = new MainWindowViewModel();
+            MainWindowViewModel viewModel = new MainWindowViewModel();
+            viewModel.SelectSectionEvent += this.ViewModel_SelectSectionEvent;
+            this.DataContext = viewModel;
         }
 
         #region Public Methods
@@ -131,6 +134,40 @@ namespace Lorvavex.Solveno.SIExplorer
             if (project != null)
             {
                 viewModel.LoadTreeItem(project.Path);
+            }
+        }
+
+        #endregion
+
+        #region Event Handlers
+
+        // The view model's commands that serve events of the window, the tree and the section list, which XAML
+        // cannot bind to a command (no behaviours library): each handler only runs its command.
+
+        private void TreeViewLeftSide_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            TreeItem treeItem = e.NewValue as TreeItem;
+            if (treeItem != null)
+            {
+                ((MainWindowViewModel)this.DataContext).SelectTreeItemCommand.Execute(treeItem);
+            }
+        }
+
+        private void DataGridRightSide_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((MainWindowViewModel)this.DataContext).SelectedItemsList.Execute(this.dataGridRightSide.SelectedItems);
+        }
+
+        // Select All / Unselect All of the view model: the section list selects or unselects all its rows.
+        private void ViewModel_SelectSectionEvent(object sender, StringEventArgs e)
+        {
+            if (e.Status == "select")
+            {
+                this.dataGridRightSide.SelectAll();
+            }
+            else if (e.Status == "unselect")
+            {
+                this.dataGridRightSide.UnselectAll();
             }
         }
 

@@ -362,7 +362,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                             } else if (dialogService.ShowMessageBox(this, string.Format("You have selected a reference list that does not exist:\n{0}\n\nDo you want to generate it?", ReferencePath), "Generate Reference List?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                             {
                                 if (SelectedReferenceName.ToLower() == "supplemental reference") {
-                                    Parent.SelectedTab = Parent.TabList.First(y => y.Name == "Supplemental Reference List");
+                                    Parent.SelectedTab = Parent.TabList.First(y => y.Name == "Supplemental References");
                                     dialogService.ShowMessageBox(this, "Select the option to generate a new Supplemental Reference List.\n\nIf you have a Master that contains local references you need, use it to generate your new Supplemental Reference List. Otherwise, you can edit the list to manually add your local references.", "Generate Supplemental Reference List", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                 }
                                 else if (!String.IsNullOrEmpty(refPath))
