@@ -1,4 +1,8 @@
 using Microsoft.Win32;
+using Xunit;
+
+// The repositories share fixed registry hives and one error log file: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SpecsIntact.Tests.Data
 {
