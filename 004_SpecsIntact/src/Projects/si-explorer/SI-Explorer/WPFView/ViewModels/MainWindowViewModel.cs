@@ -612,19 +612,26 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 return;
             }
 
-            if (SelectedSection.Type == SectionTypes.FDE)
+            var iconColorKeys = new Dictionary<string, string>
+            {
+                { "Section", "SectionsRGB" }, { "Other", "OtherDocsRGB" }, { "PDF", "PDFFilesRGB" }, { "Print", "PrintFilesRGB" },
+                { "Report", "ReportsRGB" }, { "Table of Contents", "TableContentsRGB" }, { "Word", "WordDocsRGB" }, { "Exported", "ExportedFilesRGB" },
+                { "FOLDER", SelectedTreeItem.BaseType.ToLower().StartsWith("job") ? "JobFoldersRGB" : "MasterFoldersRGB" }
+            };
+            string typeName = SelectedSection.SectionTypeName;
+            string selectedColor = ColorSectionFile.HashtagColor();
+
+            // Selecting a file shows its kind's colour as it is saved ("Current"): nothing to save or recolour.
+            if (ApplicationSetting.IconColors[iconColorKeys[typeName]] == selectedColor)
+            {
+                return;
+            }
+
+            if (typeName == "FOLDER")
             {
                 SelectedFolderColor = ColorSectionFile;
                 return;
             }
-
-            var iconColorKeys = new Dictionary<string, string>
-            {
-                { "Section", "SectionsRGB" }, { "Other", "OtherDocsRGB" }, { "PDF", "PDFFilesRGB" }, { "Print", "PrintFilesRGB" },
-                { "Report", "ReportsRGB" }, { "Table of Contents", "TableContentsRGB" }, { "Word", "WordDocsRGB" }, { "Exported", "ExportedFilesRGB" }
-            };
-            string typeName = SelectedSection.SectionTypeName;
-            string selectedColor = ColorSectionFile.HashtagColor();
 
             applicationSettingRepository.SaveSingleSetting(iconColorKeys[typeName], selectedColor);
             ApplicationSetting.IconColors[iconColorKeys[typeName]] = selectedColor;
