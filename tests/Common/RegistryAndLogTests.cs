@@ -45,6 +45,7 @@ namespace SpecsIntact.Tests.Common
             Assert.Equal("dflt", this.registry.GetSingleKeyValue(this.Hive, "Missing", "dflt"));
             Assert.Null(this.registry.GetSingleKeyValueOrDefault(this.Hive, "Missing"));
             Assert.Equal(string.Empty, this.registry.ReadOurRegistryString(this.sub, "Settings", "Missing"));
+            Assert.Equal(string.Empty, this.registry.GetString("CurrentUser", this.Hive, "Missing"));
             Assert.Empty(this.registry.GetKey(this.Hive));
 
             this.registry.AddIfNotExists(this.Hive);

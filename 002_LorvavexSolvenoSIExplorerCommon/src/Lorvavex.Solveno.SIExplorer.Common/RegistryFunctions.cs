@@ -99,12 +99,12 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         }
 
         /// <summary>
-        /// The value of keyName in the hive under the named root ("CurrentUser" or "LocalMachine"), or null.
+        /// The value of keyName in the hive under the named root ("CurrentUser" or "LocalMachine"), or an empty string.
         /// </summary>
         public string GetString(string rootName, string hive, string keyName)
         {
             RegistryKey root = rootName == "LocalMachine" ? Registry.LocalMachine : Registry.CurrentUser;
-            return GetValue(root, hive, keyName, null);
+            return GetValue(root, hive, keyName, string.Empty);
         }
 
         /// <summary>

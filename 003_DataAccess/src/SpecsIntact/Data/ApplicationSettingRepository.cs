@@ -809,7 +809,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     int.TryParse(registryApplicationSetting.Item2.ToString(), out value);
                     return value == 1;
                 }
-                if (registryApplicationSetting.Item3 == RegistryValueKind.DWord)
+                if (registryApplicationSetting.Item3 == RegistryValueKind.DWord || defaultValue is int)
                 {
                     int.TryParse(registryApplicationSetting.Item2.ToString(), out value);
                     return value;
