@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using Lorvavex.Solveno.SIExplorer.WPFView.ViewModels;
 
 namespace Lorvavex.Solveno.SIExplorer.WPFView.Views
 {
@@ -13,6 +15,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.Views
         public SIDocumentTemplatesView()
         {
             InitializeComponent();
+        }
+
+        // Hands the selected templates, however they were selected, to the view model.
+        private void TemplateList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((SIDocumentTemplatesViewModel)this.DataContext).SelectedItemsList.Execute(((ListBox)sender).SelectedItems);
         }
     }
 }
