@@ -98,7 +98,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     NewCoverPagePath = string.Empty;
                 }
 
-                if (this.coverpagePath != value)
+                if (value != null && this.coverpagePath != value)
                 {
                     if (value == "No Cover Page" || string.IsNullOrEmpty(value))
                     {
