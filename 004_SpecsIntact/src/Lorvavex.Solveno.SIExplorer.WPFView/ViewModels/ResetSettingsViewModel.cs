@@ -286,6 +286,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             else
             {
                 listMsgs.Add(new Msg("You must select at least one item to reset", MsgCategory.Error));
+                this.dialogService.ShowMessageBox(this, listMsgs.First().Message, "Reset Settings", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             return ret;

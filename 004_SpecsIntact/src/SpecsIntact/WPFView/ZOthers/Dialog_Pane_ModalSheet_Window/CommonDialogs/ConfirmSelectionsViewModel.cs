@@ -282,6 +282,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             if (SectionsList.Count(y => y.IsSelected == true) == 0)
             {
                 listMsgs.Add(new Msg("You must select at least one item before proceeding.", MsgCategory.Error));
+                dialogService.ShowMessageBox(this, listMsgs.First().Message, this.DialogTitle, MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             return (listMsgs.Count <= 0);
