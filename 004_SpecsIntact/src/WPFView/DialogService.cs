@@ -61,7 +61,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView
             EventHandler requestClose = (sender, e) =>
             {
                 // Setting the result of a modal window closes it.
-                dialog.DialogResult = dialogViewModel.WindowCloseResult;
+                dialog.Dispatcher.Invoke(() => dialog.DialogResult = dialogViewModel.WindowCloseResult);
             };
 
             if (dialogViewModel != null)
