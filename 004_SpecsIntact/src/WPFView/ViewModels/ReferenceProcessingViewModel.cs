@@ -429,9 +429,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
 			
 			SupplementalReferenceVM.SelectedListIndex = 0;
-			SupplementalReferenceVM.SelectedReference = 0;
 			SupplementalReferenceVM.SupplementalPath = WPP.ApplicationSettings.SupplementalFolderPath;
 			SupplementalReferenceVM.SetGenerateOptsForSelectedList();
+			SupplementalReferenceVM.SelectedReference = 0;
 
 			if (SelectedProject is Job)
 			{
