@@ -16,6 +16,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.Views
         public HeaderFooterPrintProcessingView()
         {
             InitializeComponent();
+            RangeValidationRule.Bind(this.headerStart, "HeaderStartLineNumber", 2, 6, hasError => ((HeaderFooterPrintProcessingViewModel)this.DataContext).HasHeaderValidationError = hasError);
+            RangeValidationRule.Bind(this.footerStart, "FooterStartLineNumber", 60, 65, hasError => ((HeaderFooterPrintProcessingViewModel)this.DataContext).HasFooterValidationError = hasError);
         }
 
         /// <summary>

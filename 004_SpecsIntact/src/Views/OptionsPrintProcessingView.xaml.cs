@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using Lorvavex.Solveno.SIExplorer.WPFView.ViewModels;
 
 namespace Lorvavex.Solveno.SIExplorer.WPFView.Views
 {
@@ -13,6 +14,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.Views
         public OptionsPrintProcessingView()
         {
             InitializeComponent();
+            RangeValidationRule.Bind(this.fromPage, "FromPageNumber", 1, 65535, hasError => ((OptionsPrintProcessingViewModel)this.DataContext).HasFromPageValidationError = hasError);
+            RangeValidationRule.Bind(this.toPage, "ToPageNumber", 1, 65535, hasError => ((OptionsPrintProcessingViewModel)this.DataContext).HasToPageValidationError = hasError);
+            RangeValidationRule.Bind(this.startingPage, "StartingPageNumber", 1, 65535, hasError => ((OptionsPrintProcessingViewModel)this.DataContext).HasStartingPageValidationError = hasError);
         }
     }
 }
