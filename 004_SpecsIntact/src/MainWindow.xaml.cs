@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -32,6 +33,7 @@ namespace Lorvavex.Solveno.SIExplorer
 
             MainWindowViewModel viewModel = new MainWindowViewModel();
             viewModel.SelectSectionEvent += this.ViewModel_SelectSectionEvent;
+            viewModel.UpdateSearchTextEvent += (sender, e) => this.findBox.Clear();
             this.DataContext = viewModel;
         }
 
@@ -48,7 +50,7 @@ namespace Lorvavex.Solveno.SIExplorer
         /// <summary>
         /// Puts the columns of the section list in the order that the column settings name them
         /// ("Name,130,Job Title,350,..."; the defaults of the list kind key when there are none).
-        /// A column is known by its header; columns the settings do not name follow the others.
+        /// A column is known by its header ("Path to Project" is the Working Directory column); columns the settings do not name follow the others.
         /// </summary>
         public void SetColumnOrder(string key, string columnSettings)
         {
@@ -57,7 +59,7 @@ namespace Lorvavex.Solveno.SIExplorer
                 Defaults.DefaultFrontEndColumns.TryGetValue(key, out columnSettings);
             }
 
-            List<string> names = (columnSettings ?? string.Empty).Split(',').Where((item, index) => index % 2 == 0).ToList();
+            List<string> names = (columnSettings ?? string.Empty).Split(',').Where((item, index) => index % 2 == 0).Select(name => name == "Path to Project" ? "Working Directory" : name).ToList();
             List<DataGridColumn> ordered = this.dataGridRightSide.Columns
                 .OrderBy(column => names.Contains(column.Header as string) ? names.IndexOf(column.Header as string) : int.MaxValue)
                 .ToList();
@@ -168,6 +170,24 @@ namespace Lorvavex.Solveno.SIExplorer
             else if (e.Status == "unselect")
             {
                 this.dataGridRightSide.UnselectAll();
+            }
+        }
+
+        // The side that has the focus (the find box is the list's): a Search from the tree searches the whole Job or Master,
+        // from the list its selection.
+        private void Side_GotFocus(object sender, RoutedEventArgs e)
+        {
+            ((MainWindowViewModel)this.DataContext).LeftSideFocus = sender == this.treeViewLeftSide;
+        }
+
+        // The find box selects the first row of the list whose name starts with its text.
+        private void FindBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            Section section = ((MainWindowViewModel)this.DataContext).Sections?.FirstOrDefault(s => s.Name.StartsWith(this.findBox.Text, StringComparison.OrdinalIgnoreCase));
+            if (this.findBox.Text.Length > 0 && section != null)
+            {
+                this.dataGridRightSide.SelectedItem = section;
+                this.dataGridRightSide.ScrollIntoView(section);
             }
         }
 

@@ -25,7 +25,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         private string iniFolderPath;
         private string backupDirPath;
         private string lastUsedPrinter;
-        private string fullSearchTerm = string.Empty;
+        private string fullSearchTerm = "\0";
         private string templatesFolderPath;
         private string userName;
         private bool hideButtonsText = false;
@@ -257,7 +257,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         }
 
         /// <summary>
-        /// The last term searched for in the Sections (FrontEnd Settings "LastSearch")
+        /// A term that no search result or Job/Master path holds: RemoveFromAllFound keeps none of the project's former results
         /// </summary>
         public string FullSearchTerm
         {

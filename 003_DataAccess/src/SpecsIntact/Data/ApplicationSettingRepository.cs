@@ -74,7 +74,6 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 settings.INIFolderPath = GetRegistrySetting(registryApplicationSettings, "Ini Files Path", string.Empty).ToString();
                 settings.KeepLastSelectedPrinter = (bool)GetRegistrySetting(registryApplicationSettings, "KeepLastSelectedPrinter", true);
                 settings.LastUsedPrinter = GetRegistrySetting(registryApplicationSettings, "Last Used Printer", string.Empty).ToString();
-                settings.FullSearchTerm = GetRegistrySetting(registryApplicationSettings, Defaults.siLastSearch, string.Empty).ToString();
                 settings.WarnIfProcessOnlyWithPublishSelected = (int)GetRegistrySetting(registryApplicationSettings, "WarnIfProcessOnlyWithPublishSelected", 1);
                 settings.OutputFileNameWithoutExtension = GetSingleRegistrySetting("Output File Name Without Extension", ExportTailoringOptions);
                 settings.TemplatesFolderPath = GetRegistrySetting(registryApplicationSettings, "Templates Path", string.Empty).ToString();

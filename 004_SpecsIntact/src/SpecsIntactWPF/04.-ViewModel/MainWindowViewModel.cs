@@ -838,6 +838,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             vm.IsArchiveMasterRestoreOnly = isArchiveMasterRestoreOnly;
 
             TreeItem child = SelectedTreeItem;
+            vm.ParameterInfo(new WindowParameterPasser { JoborMaster = child?.LevelOneAncestorOrSelf.ParentName, JoborMasterName = child?.LevelOneAncestorOrSelf.Name });
             dialogService.ShowDialog(this, vm);
             if (reloadTree && vm.WindowCloseResult == true && vm.SelectedTabIndex == 3)
             {

@@ -571,8 +571,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 .First();
             ColorMasters = (from y in ApplicationSetting.IconColors where y.Key == "MasterFoldersRGB" select y.Value)
                 .First();
-            ColorSectionFile = (from y in ApplicationSetting.IconColors where y.Key == "SectionsRGB" select y.Value)
-                .First();
+            ColorSectionFile = null; // no colour picked: only a colour menu sets one, for the selected file's kind
 
             ApplicationSetting.ExcelVersion = this.startupRepository.GetExcelVersion();
             ApplicationSetting.WordVersion = this.startupRepository.GetWordVersion();

@@ -572,11 +572,13 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 						{
 							ColorJobs = SelectedFolderColor;
 						applicationSettingRepository.SaveSingleSetting("JobFoldersRGB", selectedColor);
+						ApplicationSetting.IconColors["JobFoldersRGB"] = selectedColor;
 						}
 						else if (type.ToLower().StartsWith("master"))
 						{
 							ColorMasters = SelectedFolderColor;
 						applicationSettingRepository.SaveSingleSetting("MasterFoldersRGB", selectedColor);
+						ApplicationSetting.IconColors["MasterFoldersRGB"] = selectedColor;
 						}
 
 						//update all jobs/masters in dropdown list
