@@ -173,7 +173,7 @@ namespace Lorvavex.Solveno.SIExplorer
             }
         }
 
-        // The side that has the focus (the find box is the list's): a Search from the tree searches the whole Job or Master,
+        // The side that has the focus or opens its menu (the find box is the list's): a Search from the tree searches the whole Job or Master,
         // from the list its selection.
         private void Side_GotFocus(object sender, RoutedEventArgs e)
         {

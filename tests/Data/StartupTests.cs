@@ -120,5 +120,13 @@ namespace SpecsIntact.Tests.Data
             Assert.Equal(DateTime.MinValue, info.Item1);
             Assert.Equal(new Version(4, 5, 0), info.Item4);
         }
+
+        [Fact]
+        public void StartupFolders_WinLoadedPasses_RunAllFourCopySteps()
+        {
+            var passed = new HashSet<StartupFolderType> { StartupFolderType.AppData, StartupFolderType.Documents, StartupFolderType.ProgramData, StartupFolderType.Common };
+
+            Assert.True(passed.SetEquals(new[] { StartupFolderType.PDF, StartupFolderType.IniFile, StartupFolderType.UMRL, StartupFolderType.Supp }));
+        }
     }
 }

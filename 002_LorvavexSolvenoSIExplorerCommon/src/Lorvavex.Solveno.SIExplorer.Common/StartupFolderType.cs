@@ -10,9 +10,9 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         IniFile = INIFiles,   // same as INIFiles
         UMRL = UMRLFiles,     // same as UMRLFiles
         Supp = Templates,     // same as Templates: copies the program's Templates folder
-        AppData = 4,          // no copy step of its own yet
-        Documents = 5,        // no copy step of its own yet
-        ProgramData = 6,      // no copy step of its own yet
-        Common = 7            // no copy step of its own yet
+        AppData = INIFiles,   // WinLoaded's names for the same four copy steps
+        Documents = Templates,
+        ProgramData = UMRLFiles,
+        Common = PDFFiles
     }
 }

@@ -21,12 +21,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView
         public int Maximum { get; set; }
 
         /// <summary>
-        /// Binds the text of the box to the whole number at path, valid from minimum to maximum, and hands
+        /// Binds the text of the box, as the user types, to the whole number at path, valid from minimum to maximum, and hands
         /// the box's validation state (Validation.HasError) to hasError each time it changes.
         /// </summary>
         public static void Bind(TextBox box, string path, int minimum, int maximum, Action<bool> hasError)
         {
-            Binding binding = new Binding(path) { NotifyOnValidationError = true };
+            Binding binding = new Binding(path) { NotifyOnValidationError = true, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
             binding.ValidationRules.Add(new RangeValidationRule { Minimum = minimum, Maximum = maximum });
             box.SetBinding(TextBox.TextProperty, binding);
             Validation.AddErrorHandler(box, (sender, e) => hasError(Validation.GetHasError(box)));

@@ -429,6 +429,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
 			
 			SupplementalReferenceVM.SelectedListIndex = 0;
+			SupplementalReferenceVM.SelectedList = SupplementalReferenceVM.SupplementalLists[0];
 			SupplementalReferenceVM.SupplementalPath = WPP.ApplicationSettings.SupplementalFolderPath;
 			SupplementalReferenceVM.SetGenerateOptsForSelectedList();
 			SupplementalReferenceVM.SelectedReference = 0;
