@@ -30,7 +30,8 @@ namespace AcroDistill
 					foreach (string sPS in sPSFiles)
 					{
 						sPDFFiles[i] = sPSFiles[i].Left(sPSFiles[i].Length - 2) + "pdf";
-						objDist.FileToPDF(sPSFiles[i], sPDFFiles[i], string.Empty);
+						if (objDist.FileToPDF(sPSFiles[i], sPDFFiles[i], string.Empty) != 1)
+							iDistillErrors += 1;
 						i += 1;
 					}
 

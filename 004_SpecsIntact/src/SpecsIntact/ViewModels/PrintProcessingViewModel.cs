@@ -651,7 +651,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         public bool DistillDocuments(PrintProcess pp, String strPDFDir)
         {
             bool bRet = true;
-            if (printProcessRepository.DistillFiles(strPDFDir) < 0)
+            if (printProcessRepository.DistillFiles(strPDFDir) != 0)
             {
                 dialogService.ShowMessageBox(this, "Adobe Acrobat encountered a problem publishing documents to PDF format.  Not all documents published.", "Error Publishing PDF Documents", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
                 bRet = false;
