@@ -137,7 +137,14 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             bool result = false;
             string tempFile = path + @"\test.txt";
             string textToAppend = "test";
-            tempFile.CreateFile(textToAppend);
+            try
+            {
+                tempFile.CreateFile(textToAppend);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
             if (File.Exists(tempFile))
             {
                 File.Delete(tempFile);
