@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml.Linq;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Lorvavex.Solveno.SIExplorer.Data;
 using Xunit;
@@ -30,6 +31,11 @@ namespace SpecsIntact.Tests.Data
             string text = File.ReadAllText(memo);
             Assert.StartsWith("<?xml version='1.0' encoding='windows-1252'?><DOC ", text);
             Assert.Contains("<STL>[Site Memo]</STL><BRK/>\n<BRK/>\n <EOD/><BRK/>\n</DOC>", text);
+
+            // A title with an ampersand still makes a well-formed document.
+            string rnd = Path.Combine(this.folder, "Template", "wFormat", "RND.tpl");
+            Assert.True(this.repository.CreateNewSiDocument(rnd, "RND", "R&D Memo"));
+            Assert.Equal("[R&D Memo]", XDocument.Parse(File.ReadAllText(rnd)).Root.Element("STL").Value);
 
             // Copy Template: not into a folder that is gone.
             string copy = Path.Combine(this.folder, "wd2", "MEMO.tpl");

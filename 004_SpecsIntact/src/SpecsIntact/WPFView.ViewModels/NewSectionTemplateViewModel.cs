@@ -510,7 +510,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 var docValue = parentWindowInfo.ApplicationSettings.SIXMLPrologue +
                                ((SelectedHeaderStyle == "UFGS") ? GetUFGSHeaderText() : string.Empty) + siNewLine +
                                "<SCN>00 00 00.00 00</SCN>" + si2NewLine + //Placeholder section number
-                               "<STL>[" + Title + "]</STL>" +
+                               "<STL>[" + System.Security.SecurityElement.Escape(Title) + "]</STL>" +
                                siNewLine + //Placeholder title
                                "<DTE>mm/yy</DTE>" + siNewLine + //Placeholder date
                                BodyText1 + Scope + BodyText2 + Part1Text + Part2Text + Part3Text +//Body Text

@@ -48,13 +48,13 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     else
                     {
                          WorkingDirectoryRepository f = new WorkingDirectoryRepository();
-                        sDefaultPath = System.IO.Path.Combine(f.GetDefaultPath(), bFullPath ? "Template" : ( bSections ? "Template\\wSection" : "Template\\wFormat"));
+                        sDefaultPath = System.IO.Path.Combine(f.GetDefaultPath(), bFullPath ? ( bSections ? "Template\\wSection" : "Template\\wFormat") : "Template");
                     }
                 }
                 else
                 {
                     WorkingDirectoryRepository f = new WorkingDirectoryRepository();
-                    sDefaultPath = System.IO.Path.Combine(f.GetDefaultPath(), bFullPath ? "Template" : (bSections ? "Template\\wSection" : "Template\\wFormat"));
+                    sDefaultPath = System.IO.Path.Combine(f.GetDefaultPath(), bFullPath ? (bSections ? "Template\\wSection" : "Template\\wFormat") : "Template");
                 }
             }
             catch (Exception ex)
@@ -269,7 +269,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             }
             else
             {
-                sDocText = sTopText + "<STL>[" + title + "]</STL><BRK/>\n" + sBottomText;
+                sDocText = sTopText + "<STL>[" + System.Security.SecurityElement.Escape(title) + "]</STL><BRK/>\n" + sBottomText;
             }
 
             try
