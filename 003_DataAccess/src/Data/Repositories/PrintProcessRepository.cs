@@ -190,7 +190,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     {
                         if (!string.IsNullOrEmpty(sPath))
                         {
-                            File.Copy(sSourceFile, sPath);
+                            File.Copy(sSourceFile, sPath, true);
                         }
                     }
                     else
@@ -922,6 +922,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 						catch (Exception)
 						{
 							// if there's a prob getting dir info just return
+							sRetVal = "SpecsIntact could not copy PDF files to subfolder " + sOutPutLocation + ".  Please verify that this folder exists.\n";
 							return sRetVal;
 						}
 					}
