@@ -1967,7 +1967,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 master.Path = masterPath;
 
                 string firstLine = string.Empty;
-                if (File.Exists(masterPath))
+                if (File.Exists(masterPath + @"\wmaster.hdr"))
                 {
                     using (StreamReader header = new StreamReader(masterPath + @"\wmaster.hdr"))
                     {
@@ -2015,7 +2015,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 section.ModifiedOn = this.GetFileModifiedOn(sectionPath);
             }
 
-            section.IsReadOnly = Common.Extensions.IsFileReadOnly(path);
+            section.IsReadOnly = Common.Extensions.IsFileReadOnly(sectionPath);
             section.Source = string.Empty;
 
             if (bReadCommentsEditor)
