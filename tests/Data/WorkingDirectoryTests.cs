@@ -75,6 +75,10 @@ namespace SpecsIntact.Tests.Data
             Assert.Contains("Nested inside it is an existing", this.repository.CheckIfNestedOrRoot(this.folder));
             Assert.Equal(string.Empty, this.repository.CheckIfNestedOrRoot(Path.Combine(this.folder, "other")));
 
+            // A sibling whose name only starts or ends like the existing one is neither nested nor nesting.
+            Assert.Equal(string.Empty, this.repository.CheckIfNestedOrRoot(wd + "2"));
+            Assert.Equal(string.Empty, this.repository.CheckIfNestedOrRoot(Path.Combine(this.folder, "w")));
+
             Assert.Contains("Microsoft OneDrive", this.repository.CheckForOneDrive(@"C:\Users\pat\OneDrive\Specs"));
             Assert.Equal(string.Empty, this.repository.CheckForOneDrive(wd));
         }

@@ -540,12 +540,12 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     strError = string.Format("SpecsIntact is already using this folder as a Working Directory:\n{0}{1}", wdPathToTest, sActive);
                     break;
                 }
-                else if (wdPathToTest.Contains(wd.Path.ToLower()))
+                else if (wdPathToTest.StartsWith(wd.Path.ToLower().TrimEnd('\\') + Path.DirectorySeparatorChar))
                 {
                     strError = string.Format("SpecsIntact cannot create Working Directory:\n{0}\n\nIt is nested inside an existing SpecsIntact Working Directory:\n{1}", wdPathToTest, wd.Path.ToLower());
                     break;
                 }
-                else if (wd.Path.ToLower().Contains(wdPathToTest))
+                else if (wd.Path.ToLower().StartsWith(wdPathToTest + Path.DirectorySeparatorChar))
                 {
                     strError = string.Format("SpecsIntact cannot create Working Directory:\n{0}\n\nNested inside it is an existing SpecsIntact Working Directory:\n{1}", wdPathToTest, wd.Path.ToLower());
                     break;
