@@ -71,6 +71,19 @@ namespace SpecsIntact.Tests.Data
         }
 
         [Fact]
+        public void AMasterWithoutPath_LeavesTheOthersListed_AndConnectedMastersAreNotFoundAgainInAnyCase()
+        {
+            this.registry.AddNewKeyAndValue(MasterHive, "AAA", string.Empty, RegistryValueKind.String);
+            string ufgs = this.Connect("UFGS", ",y,n,n", true);
+            File.WriteAllText(Path.Combine(ufgs, "pull.tbl"), string.Empty);
+
+            Assert.Contains(this.repository.GetAll(), m => m.Name == "UFGS");
+
+            // Connect Masters scans the folder: UFGS is connected already, though the scan upper-cases its path.
+            Assert.Empty(this.repository.SearchPath(Path.Combine(this.folder, "Masters")));
+        }
+
+        [Fact]
         public void MastersTree_HoldsTheConnectedMastersButTheOneLeftOut()
         {
             string wd = Path.Combine(this.folder, "wd");

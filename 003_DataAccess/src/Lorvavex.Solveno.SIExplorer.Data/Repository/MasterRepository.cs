@@ -61,7 +61,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                             }
                             else
                             {
-                                m.CreateDate = Directory.GetCreationTime(m.Path);
+                                m.CreateDate = string.IsNullOrEmpty(m.Path) ? m.CreateDate : Directory.GetCreationTime(m.Path);
                                 FillMasterHeaderInfo(ref m);
                                 mastersList.Add(m);
                             }
@@ -180,7 +180,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                         
                             Master master = NewMaster(rootDir, sMasterPath);
 
-                            if (!GetAll().Any(cm => cm.Name == master.Name && cm.Path == master.Path))
+                            if (!GetAll().Any(cm => string.Equals(cm.Name, master.Name, StringComparison.OrdinalIgnoreCase) && string.Equals(cm.Path, master.Path, StringComparison.OrdinalIgnoreCase)))
                             {
                                 master.IsDefaultMaster = false;
                                 master.IsActive = false;
@@ -218,7 +218,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
                                 Master master = NewMaster(dir, sMasterPath);
 
-                                if (!GetAll().Any(cm => cm.Name == master.Name && cm.Path == master.Path))
+                                if (!GetAll().Any(cm => string.Equals(cm.Name, master.Name, StringComparison.OrdinalIgnoreCase) && string.Equals(cm.Path, master.Path, StringComparison.OrdinalIgnoreCase)))
                                 {
                                     master.IsDefaultMaster = false;
                                     master.IsActive = false;
@@ -288,7 +288,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                             Master master = NewMaster(dir, sMasterPath);
 
                             // If it is already in the list, don't worry about adding it
-                            if (!GetAll().Any(cm => cm.Name == master.Name && cm.Path == master.Path))
+                            if (!GetAll().Any(cm => string.Equals(cm.Name, master.Name, StringComparison.OrdinalIgnoreCase) && string.Equals(cm.Path, master.Path, StringComparison.OrdinalIgnoreCase)))
                             {
                                 cut = sMasterPath.Length - cut;
                                 sMasterPath = sMasterPath.Substring(0, cut);
