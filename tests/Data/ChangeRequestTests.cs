@@ -54,6 +54,20 @@ namespace SpecsIntact.Tests.Data
         }
 
         [Fact]
+        public void Request_WithAmpersandsAndAngleBrackets_IsReadBackAsTyped()
+        {
+            string path = Path.Combine(this.folder, "Doors.tpl");
+            var request = new SoftwareChangeRequest { TypeIsEnhancement = true, Title = "Doors & Frames", Description = "Width < 36 in.", SIVersion = "5.5" };
+
+            Assert.Equal(string.Empty, this.repository.WriteCR(path, request));
+
+            SoftwareChangeRequest read = this.repository.ReadCR(path);
+            Assert.True(read.CRcreatedSuccess);
+            Assert.Equal("Doors & Frames", read.Title);
+            Assert.Equal("Width < 36 in.", read.Description);
+        }
+
+        [Fact]
         public void ProblemReport_IsReadBackAsOne_AndTheOlderFileIsKeptAsBak()
         {
             string path = Path.Combine(this.folder, "Crash.tpl");

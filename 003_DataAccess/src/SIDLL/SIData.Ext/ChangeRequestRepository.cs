@@ -78,7 +78,8 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 sCR.DateEntered = xmlPartsList[2];
 
                 // Description
-                sCR.Description = xmlPartsList[xmlPartsList.FindIndex((a) => a.StartsWith("1.1   DESCRIPTION")) + 1];
+                LocationIndex = xmlPartsList.FindIndex((a) => a.StartsWith("1.1   DESCRIPTION"));
+                sCR.Description = (LocationIndex >= 0 && LocationIndex + 1 < xmlPartsList.Count) ? xmlPartsList[LocationIndex + 1] : string.Empty;
                 if (sCR.Description.StartsWith("1.2  "))
                 {
                     sCR.Description = string.Empty;
@@ -317,12 +318,17 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
             if (!string.IsNullOrEmpty(sText))
             {
-                string strLine = string.Format("{0}{1}{2}", sPrepend, sText, sAppend);
+                string strLine = string.Format("{0}{1}{2}", sPrepend, EscapeText(sText), sAppend);
                 sw.WriteLine(strLine);
                 bSuccess = true;
             }
 
             return bSuccess;
+        }
+
+        private static string EscapeText(string sText)
+        {
+            return System.Security.SecurityElement.Escape(sText.Denullify());
         }
 
         bool WriteCRHeader(StreamWriter sw, SoftwareChangeRequest sCR)
@@ -335,7 +341,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                                                         sCR.TypeIsEnhancement ? "Enhancement Request" : "Problem Report");
             sw.WriteLine(line);
 
-            line = string.Format("<STL>{0}</STL><BRK/>\n<BRK/>\n", sCR.Title.Denullify());
+            line = string.Format("<STL>{0}</STL><BRK/>\n<BRK/>\n", EscapeText(sCR.Title));
             sw.WriteLine(line);
 
             line = string.Format("<DTE>{0}</DTE><BRK/>\n<BRK/>\n", sCR.DateEntered.Denullify());
@@ -363,10 +369,10 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     !string.IsNullOrEmpty(sCR.ZipCode) ||
                     !string.IsNullOrEmpty(sCR.SelectedCountry))
             {
-                line = string.Format("{0},  {1},  {2}   - {3}<BRK/>\n", new object[] {   sCR.City.Denullify(),
-                                                                                        sCR.SelectedState.Denullify(),
-                                                                                        sCR.ZipCode.Denullify(),
-                                                                                        sCR.SelectedCountry.Denullify()});
+                line = string.Format("{0},  {1},  {2}   - {3}<BRK/>\n", new object[] {   EscapeText(sCR.City),
+                                                                                        EscapeText(sCR.SelectedState),
+                                                                                        EscapeText(sCR.ZipCode),
+                                                                                        EscapeText(sCR.SelectedCountry)});
                 sw.WriteLine(line);
             }
 
@@ -380,16 +386,16 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
         bool WriteCRBody(StreamWriter sw, SoftwareChangeRequest sCR)
         {
-            string line = string.Format("<PRT><SPT><TTL>1.1   DESCRIPTION</TTL><BRK/>\n<BRK/>\n<LST>{0}</LST><BRK/>\n<BRK/></SPT>\n", sCR.Description.Denullify());
+            string line = string.Format("<PRT><SPT><TTL>1.1   DESCRIPTION</TTL><BRK/>\n<BRK/>\n<LST>{0}</LST><BRK/>\n<BRK/></SPT>\n", EscapeText(sCR.Description));
             sw.WriteLine(line);
 
             if (sCR.TypeIsEnhancement)
             {
-                line = string.Format("<SPT><TTL>1.2   RECOMMENDATION</TTL><BRK/>\n<BRK/>\n<LST>{0}</LST><BRK/>\n<BRK/></SPT>\n", sCR.Recommendation.Denullify());
+                line = string.Format("<SPT><TTL>1.2   RECOMMENDATION</TTL><BRK/>\n<BRK/>\n<LST>{0}</LST><BRK/>\n<BRK/></SPT>\n", EscapeText(sCR.Recommendation));
             }
             else
             {
-                line = string.Format("<SPT><TTL>1.2   STEPS TO RECREATE</TTL><BRK/>\n<BRK/>\n<LST>{0}</LST><BRK/>\n<BRK/></SPT>\n", sCR.StepsToReproduce.Denullify());
+                line = string.Format("<SPT><TTL>1.2   STEPS TO RECREATE</TTL><BRK/>\n<BRK/>\n<LST>{0}</LST><BRK/>\n<BRK/></SPT>\n", EscapeText(sCR.StepsToReproduce));
 
             }
 
