@@ -59,6 +59,10 @@ namespace SpecsIntact.Tests.Data
 
             this.repository.SaveSingleSetting("ConfirmFileOps", true);
             Assert.Equal(true, this.repository.GetSingleSetting("ConfirmFileOps"));
+
+            // A flag kept as a binary value reads as its default.
+            this.registry.AddNewKeyAndValue(SettingsHive, "Re-Open Last", new byte[] { 1, 0, 0, 0 }, RegistryValueKind.Binary);
+            Assert.Equal(true, this.repository.GetSingleSetting("Re-Open Last"));
         }
     }
 }

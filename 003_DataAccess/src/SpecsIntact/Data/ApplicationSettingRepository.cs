@@ -354,7 +354,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (oldUMRLPath != newUMRLPath)
             {
                 iniFileMoved = true;
-                string[] files = Directory.GetFiles(oldUMRLPath, "*.ini");
+                string[] files = Directory.Exists(oldUMRLPath) ? Directory.GetFiles(oldUMRLPath, "*.ini") : new string[0];
                 for (int index = 0; index <= (files.Length - 1); ++index)
                 {
                     MoveFile(files[index], newUMRLPath);
@@ -773,7 +773,8 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 {
                     if (!sSetting.IsNumeric())
                     {
-                        return Boolean.Parse(sSetting);
+                        bool parsed;
+                        return Boolean.TryParse(sSetting, out parsed) ? parsed : defaultValue;
                     }
                     int.TryParse(sSetting, out iValue);
                     return iValue == 1;
@@ -803,7 +804,8 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 {
                     if (!registryApplicationSetting.Item2.ToString().IsNumeric())
                     {
-                        return Boolean.Parse(registryApplicationSetting.Item2.ToString());
+                        bool parsed;
+                        return Boolean.TryParse(registryApplicationSetting.Item2.ToString(), out parsed) ? parsed : defaultValue;
                     }
                     int.TryParse(registryApplicationSetting.Item2.ToString(), out value);
                     return value == 1;
@@ -995,7 +997,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                         applicationSettings.DoNotColorRowsForWeb = item.Item2.ToString().Equals("True");
                         break;
                     case "Insert Bold Lines Between Sections":
-                        applicationSettings.InsertBoldLinesBetweenSections = item.Item2.ToString().Equals("1");
+                        applicationSettings.InsertBoldLinesBetweenSections = item.Item2.ToString().Equals("1") || item.Item2.ToString().Equals("True");
                         break;
                     case "Number Of rows Per Color For Excel":
                         applicationSettings.NumberOfrowsPerColorForExcel = item.Item2.ToString().ParseInt(1);
@@ -1007,10 +1009,10 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                         applicationSettings.OutputFileNameWithoutExtension = item.Item2.ToString();
                         break;
                     case "Use Color For Excel":
-                        applicationSettings.UseColorForExcel = item.Item2.ToString().Equals("1");
+                        applicationSettings.UseColorForExcel = item.Item2.ToString().Equals("1") || item.Item2.ToString().Equals("True");
                         break;
                     case "Use Color For Web":
-                        applicationSettings.UseColorForWeb = item.Item2.ToString().Equals("1");
+                        applicationSettings.UseColorForWeb = item.Item2.ToString().Equals("1") || item.Item2.ToString().Equals("True");
                         break;
                 }
             }
