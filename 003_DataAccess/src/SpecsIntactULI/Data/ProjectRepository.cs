@@ -232,7 +232,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             // Convert each section to XML format.
             foreach (Section section in project.Sections)
             {
-                result = result && secRepo.ConvertSectionToXMLFormat(project, section);
+                result = secRepo.ConvertSectionToXMLFormat(project, section) && result;
             }
 
             return result;
@@ -736,6 +736,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             List<string> lockedFiles = new List<string>();
 
             string sResult = string.Empty;
+            bool bCopied = false;
 
             DirectoryInfo sourceInfo = new DirectoryInfo(source);
             DirectoryInfo targetInfo = new DirectoryInfo(target);
@@ -761,8 +762,14 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (string.IsNullOrEmpty(sResult))
             {
                 //Copy everything from source to target
-                CopyAll(sourceInfo, targetInfo);
+                string sCopy = CopyAll(sourceInfo, targetInfo);
+                bCopied = (sCopy == "OK");
 
+                if (!bCopied)
+                {
+                    sResult = "These files could not be copied to the new working directory:\n" + sCopy.Substring(2);
+                }
+                else
                 try
                 {
                     // Delete the old folder
@@ -781,7 +788,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (retVal)
             {
                 // reset the attribute back to readonly
-                RestoreReadOnlyAttribute(source, target);
+                RestoreReadOnlyAttribute(source, bCopied ? target : source);
             }
 
             return sResult;
@@ -1149,7 +1156,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             {
                 DirectoryInfo nextTargetSubDir =
                     target.CreateSubdirectory(diSourceSubDir.Name);
-                CopyAll(diSourceSubDir, nextTargetSubDir);
+                sReturn += CopyAll(diSourceSubDir, nextTargetSubDir).Substring(2);
             }
 
             return sReturn;
