@@ -372,14 +372,14 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 TreeItem uiNoneChoice = new TreeItem("[none]", "Empty List");
                 uiNoneChoice.Path = "[none]";
                 allLists.Insert(0, uiNoneChoice);
+                TreeItem supplistitem = allLists.Find(x => x.Name == "Supplemental Reference");
+                if (supplistitem != null)
+                    allLists.RemoveAt(allLists.IndexOf(supplistitem));
                 ReferenceLists = allLists;
                 this.IsEditListSelected = true;
                 SelectedReference = 0;
                 this.ListViewToolTip = "Select a Master reference list from which to generate the new Supplemental Reference List";
                 this.TextBlockFilePathToolTip = "The source reference list used to generate a new Supplemental Reference List";
-                TreeItem supplistitem = allLists.Find(x => x.Name == "Supplemental Reference");
-                if (supplistitem != null)
-                    ReferenceLists.RemoveAt(allLists.IndexOf(supplistitem));
             }
         }
 
@@ -632,7 +632,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             uint uiOKGo;
             string siniSetting;
 
-            if (!String.IsNullOrEmpty(sMasterUsed) && !String.IsNullOrEmpty(sDupeRemoval))
+            if (!String.IsNullOrEmpty(sMasterUsed))
             {
                 try
                 {
