@@ -995,7 +995,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 var firstPiece = this.selectedLine.Substring(0, start);
                 var lastPiece = this.selectedLine.Substring(start + count);
                 this.selectedLine = firstPiece + lastPiece;
-                this.CurrentCursorPosition = this.currentCursorPosition - (this.SelectedVariable.Length * 2);
+                this.CurrentCursorPosition = this.currentCursorPosition > start ? Math.Max(start, this.currentCursorPosition - count) : this.currentCursorPosition;
                 ShowTheUpdatedLine();
             }
         }
