@@ -893,6 +893,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private void CheckFileExistence()
         {
             string missingMessage = string.Empty;
+            overwrite = MessageBoxResult.OK;
             int fileWillExist = 0;
             string txtFile = FolderPath + SubmittalData + ".txt";
             string htmlFile = FolderPath + SubmittalData + ".htm";
@@ -939,9 +940,20 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 try
                 {
-                    File.Delete(txtFile);
-                    File.Delete(htmlFile);
-                    File.Delete(excelFile);
+                    if (CommaDelimitedFileChecked)
+                    {
+                        File.Delete(txtFile);
+                    }
+
+                    if (CreateWebFileChecked)
+                    {
+                        File.Delete(htmlFile);
+                    }
+
+                    if (CreateSpreadsheetFileChecked)
+                    {
+                        File.Delete(excelFile);
+                    }
                 }
                 catch (Exception ex)
                 {
