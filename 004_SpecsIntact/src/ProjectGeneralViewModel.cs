@@ -762,6 +762,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 listMsgs.Add(new Msg("The source cannot be more than 21 characters in length.", MsgCategory.Error));
             }
+            if (SelectedWorkingDirectory == null)
+            {
+                listMsgs.Add(new Msg("Please select a working directory.", MsgCategory.Error));
+            }
             if (Version == null) { Version = string.Empty; }
             if (Version.Length > 10)
             {

@@ -281,6 +281,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 listMsgs.Add(new Msg(strMsg, MsgCategory.Error));
             }
+            if (SelectedWorkingDirectory == null)
+            {
+                listMsgs.Add(new Msg("Please select a working directory.", MsgCategory.Error));
+            }
             
             string messages = string.Empty;
             foreach (Msg msg in listMsgs)

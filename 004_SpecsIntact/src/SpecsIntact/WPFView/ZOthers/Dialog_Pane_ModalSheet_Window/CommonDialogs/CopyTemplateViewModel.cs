@@ -464,6 +464,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 listMsgs.Add(new Msg(fileNameMsg, MsgCategory.Error));
             }
+            if (!this.isMasterBtnChecked && SelectedWorkingDirectory == null)
+            {
+                listMsgs.Add(new Msg("Please select a working directory.", MsgCategory.Error));
+            }
 
 
             string msg = string.Empty;
