@@ -217,7 +217,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 					{
 						if (selectedItem.BaseType != "Jobs" && selectedItem.BaseType != "Masters")
 						{
-							var file = Directory.GetFiles(selectedItem.SectionsPath);
+							var file = Directory.Exists(selectedItem.SectionsPath) ? Directory.GetFiles(selectedItem.SectionsPath) : new string[0];
 							if (file.Count() > 2)
 							{
 								selectedItem.IsNodeSelected = true;
