@@ -100,7 +100,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
                     else
                     {
-                        this.BtnSectionEnabled = false;
+                        this.BtnSectionMoveEnabled = false;
                     }
                 }
 
@@ -169,7 +169,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
                     else
                     {
-                        this.BtnSectionEnabled = false;
+                        this.BtnSectionMoveEnabled = false;
                     }
                 }
 
@@ -217,7 +217,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
                     else
                     {
-                        this.BtnSectionEnabled = false;
+                        this.BtnSectionMoveEnabled = false;
                     }
                 }
 
