@@ -794,7 +794,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             List<string> ourCountries = new List<string>();
             foreach (CultureInfo cInfo in CultureInfo.GetCultures(CultureTypes.SpecificCultures))
             {
-                regionNames = new RegionInfo(new CultureInfo(cInfo.Name, false).LCID);
+                regionNames = new RegionInfo(cInfo.Name);
                 ourCountries.Add(regionNames.DisplayName.ToString());
             }
 
