@@ -878,7 +878,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 								int iTSelected = tSelected.Name.Replace(".", string.Empty).ParseInt(0);
 								if (iItem > iTSelected)
 								{
-									int idxItem = Sections.IndexOf(this.Sections.Single(i => i.Name == tItem.Name));
+									int idxItem = Sections.IndexOf(tItem);
 									this.Sections.Insert(idxItem, tSelected);
 									bAdded = true;
 									break;
@@ -1337,7 +1337,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 							tS.Action = tS.Action != "Add Template" ? "Add" : tS.Action;
 							tS.ToolTip = "Right Click To Undo " + tS.Action;
 							existingSection.Action = "Delete";
-							int idxExisting = this.Sections.IndexOf(this.Sections.Single(i => i.Name == existingSection.Name));
+							int idxExisting = this.Sections.IndexOf(existingSection);
 							this.Sections.Insert(idxExisting, tS);
 						}
 					}
