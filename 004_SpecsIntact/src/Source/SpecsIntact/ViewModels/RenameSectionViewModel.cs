@@ -673,7 +673,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     {                        
                         UIHelper.SetBusyState();
 
-                        if (ChangeNumberInHeaderChecked || ChangeNumberInSCNChecked)
+                        if (ChangeNumberInHeaderChecked)
                         {
                             Launch.SaveSettingsForEditorReplace(this.SectionNumber, this.NewSectionNumber, false, false, true, false, this.UseRevisions, false);
                             MatchCount = Launch.EditorSearchReplace(sOldFile, true);
@@ -682,16 +682,17 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                 listMsgs.Add(new Msg("Error attempting to update Section header during rename.", MsgCategory.Error));
                                 bValid = false;
                             }
-                            else
+                        }
+
+                        if (bValid && ChangeNumberInSCNChecked)
+                        {
+                            // Editor Search/Replace of <SCN> tag
+                            Launch.SaveSettingsForEditorReplaceTaggedText("SECTION " + SectionNumber, "SECTION " + NewSectionNumber, "<SCN>", false, false, true, true, UseRevisions);
+                            MatchCount = Launch.ReplaceTaggedText(sOldFile);
+                            if (MatchCount == 0)
                             {
-                                // Editor Search/Replace of <SCN> tag
-                                Launch.SaveSettingsForEditorReplaceTaggedText("SECTION " + SectionNumber, "SECTION " + NewSectionNumber, "<SCN>", false, false, true, true, UseRevisions);
-                                MatchCount = Launch.ReplaceTaggedText(sOldFile);
-                                if (MatchCount == 0)
-                                {
-                                    listMsgs.Add(new Msg("Error attempting to update Section number during rename.", MsgCategory.Error));
-                                    bValid = false;
-                                }
+                                listMsgs.Add(new Msg("Error attempting to update Section number during rename.", MsgCategory.Error));
+                                bValid = false;
                             }
                         }
 
