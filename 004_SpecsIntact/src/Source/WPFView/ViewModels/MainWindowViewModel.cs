@@ -24,6 +24,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
             if (p == "Properties") // view properties
             {
+                if (this.SelectedTreeItem == null)
+                {
+                    return;
+                }
+
                 if (this.SelectedTreeItem.BaseType == "Job")
                 {
                     var selectedJob = jobRepository.GetByNameandPath(this.SelectedTreeItem.Name,
