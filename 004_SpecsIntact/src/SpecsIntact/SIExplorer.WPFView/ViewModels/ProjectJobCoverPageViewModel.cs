@@ -525,9 +525,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 string data = "<?xml version='1.0' encoding='windows-1252'?><DOC xmlns:xsi='https://www.w3.org/TR/xmlschema-1/' xsi:noNamespaceSchemaLocation='https://schemas.example/downloads/xml/specsintactDOC.xsd'>";
                 data += "<BRK/>\n</DOC>";
-                StreamWriter w = new StreamWriter(cvFil);
-                w.WriteLine(data);
-                w.Close();
+                if (new FileInfo(cvFil).Length == 0)
+                {
+                    StreamWriter w = new StreamWriter(cvFil);
+                    w.WriteLine(data);
+                    w.Close();
+                }
                 Process.Start(Path.Combine(new RegistryFunctions().GetAppPath(), "SIEditor.exe"), cvFil);
             }
             else
