@@ -424,7 +424,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             ClearBackupInformation();
             GetWorkingDirectores();
-            SelectedWorkingDirectory = WorkingDirectoryList.FirstOrDefault(y => y.IsDefaultDirectory);
+            SelectedWorkingDirectory = WorkingDirectoryList.FirstOrDefault(y => y.IsDefaultDirectory) ?? WorkingDirectoryList.FirstOrDefault();
             ProjectName = string.Empty;
             IsOverwriteEnabled = false;
             if ((SourcePath != null) && (SelectedArchive != null))
@@ -1007,7 +1007,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             ProjectNameToolTip = "No project selected";
             ProjectTitleToolTip = "The Project's title (if any)";
             GetWorkingDirectores();
-            SelectedWorkingDirectory = WorkingDirectoryList.FirstOrDefault(y => y.IsDefaultDirectory);
+            SelectedWorkingDirectory = WorkingDirectoryList.FirstOrDefault(y => y.IsDefaultDirectory) ?? WorkingDirectoryList.FirstOrDefault();
             bool isMatchFound = false;
             bool isMaster = RestoreType == "M";
             if (!string.IsNullOrEmpty(ProjectName))
@@ -1021,7 +1021,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 foreach (WorkingDirectory wd in WorkingDirectoryList)
                 {
                     //est. Directories in the JOBS or MASTERS folder
-                    IEnumerable<string> projectFullPath = Directory.EnumerateDirectories(Path.Combine(wd.Path, isMaster ? "MASTERS" : "JOBS"), ProjectName, SearchOption.TopDirectoryOnly);
+                    IEnumerable<string> projectFullPath = Directory.Exists(Path.Combine(wd.Path, isMaster ? "MASTERS" : "JOBS"))
+                        ? Directory.EnumerateDirectories(Path.Combine(wd.Path, isMaster ? "MASTERS" : "JOBS"), ProjectName, SearchOption.TopDirectoryOnly)
+                        : Enumerable.Empty<string>();
                     if (projectFullPath.Count() > 0)
                     {
                         isMatchFound = true;
