@@ -348,6 +348,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                             }
                         }
                         ProjectList = new System.Collections.ObjectModel.ObservableCollection<Project>(jobList.OrderBy(y => y.Name));
+                        OnPropertyChanged("ProjectList");
                         break;
 
                 }
