@@ -240,7 +240,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private void HomeEndKey(string p)
         {
             MainWindow mw = MainWindow.GetInstance();
-            if (p == "Home")
+            if (p == "Home" && Sections.Count > 0)
             {
                 Sections.First().IsSelected = true;
                 SelectedSection = Sections.First();
@@ -248,7 +248,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 rightSideSelectedSections.Add(Sections.First());
                 return;
             }
-            else if (p == "End")
+            else if (p == "End" && Sections.Count > 0)
             {
                 Sections.Last().IsSelected = true;
                 SelectedSection = Sections.Last();
