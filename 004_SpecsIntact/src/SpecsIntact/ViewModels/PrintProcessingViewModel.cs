@@ -1347,7 +1347,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                     //Set existing PDF files aside while publishing only to Word
                     string tempPath = Path.Combine(proj.PdfFilesPath, "tempPDFforWord");
-                    if (!PdfPubPrintProcessingVM.PublishToPDFChecked)
+                    if (!PdfPubPrintProcessingVM.PublishToPDFChecked && pp.PublishToWord)
                     {
                         PrintProcessRepository.MovePDFFilesToFolder(proj.PdfFilesPath, tempPath);
                     }
@@ -1978,7 +1978,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 //Indicate Generating Word Files state
                 WindowParameter.ProjectSubFolder = "Word Files";
-                if (pp.CombineToOnePDF == false)
+                if (pp.CombineToOneDoc == false)
                 {
                     int percentComplete = -1;
                     backgroundWorkerWordPublish.ReportProgress(percentComplete, true);
