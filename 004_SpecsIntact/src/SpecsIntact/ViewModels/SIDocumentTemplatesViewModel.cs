@@ -471,6 +471,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         }
                         else
                         {
+                            if (!overwriteAllChecked)
+                            {
+                                sectionsToAdd.RemoveAll(t => selectedTemplates.IndexOf(t) >= selectedTemplates.IndexOf(section)
+                                    && System.IO.File.Exists(parentWindowInfo.SelectedProject.SectionsPath + "\\" + t.Name + ".tpl"));
+                            }
                             break;
                         }
                     }
