@@ -157,7 +157,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 SpecifierList.Add(new Specifier()
                 {
                     Name = AddSpecifierName,
-                    Id = SpecifierList.Count(),
+                    Id = SpecifierList.Any() ? SpecifierList.Max(y => y.Id) + 1 : 0,
                     IsNew = true
                 });
                 OnPropertyChanged("SpecifierList");
@@ -179,7 +179,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
             if (tmp != null)
             {
-                if ( SpecifierList.FirstOrDefault(y =>y.Name == EditSpecifier.Name && y.Id != EditSpecifier.Id) == null)
+                if ( SpecifierList.FirstOrDefault(y =>y.Name == AddSpecifierName && y.Id != EditSpecifier.Id) == null)
                 {
                     if (string.IsNullOrEmpty(AddSpecifierName))
                     {
