@@ -409,7 +409,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             foreach (Master master in Masters)
             {
-                if (master.Name != m.Name)
+                if (master.Name != m.Name || master.Path != m.Path)
                 {
                     master.IsDefaultMaster = false;
                 }
@@ -436,7 +436,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private void Backgroundworker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             timer.Stop();
-            if (e.Result != null)
+            if (e.Error == null && !e.Cancelled && e.Result != null)
             {
                 List<Master> found = (List<Master>)e.Result;
                 totalfound = found.Count().ToString();
