@@ -55,6 +55,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.Helpers
                     Instance.IsHighContrastWhite = false;
                 }
             }
+            else
+            {
+                Instance.IsHighContrastWhite = false;
+            }
         }
 
         public void SystemParameters_StaticPropertyChanged(object sender, PropertyChangedEventArgs e)
