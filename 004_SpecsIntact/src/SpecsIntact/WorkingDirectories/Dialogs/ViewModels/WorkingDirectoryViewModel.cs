@@ -295,7 +295,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     wdToRemove.IsActive = false;
 
                     //find the next working directory to be default
-                    DefaultWorkingDirectory = this.WorkingDirectories.SingleOrDefault(y => y.IsDefaultDirectory && y.IsActive && !y.IsDeleted);
+                    DefaultWorkingDirectory = this.WorkingDirectories.SingleOrDefault(y => y.IsDefaultDirectory && y.IsActive && !y.IsDeleted)
+                        ?? this.WorkingDirectories.FirstOrDefault(y => y.IsActive && !y.IsDeleted);
+                    if (DefaultWorkingDirectory != null)
+                    {
+                        DefaultWorkingDirectory.IsDefaultDirectory = true;
+                    }
 
                     MasterRepository MR = new MasterRepository();
                     mastersToRemoveWhenWorkingDirectoryIsRemoved = MR.SearchPath(wdToRemove.Path);
@@ -517,6 +522,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
                 }
             } 
+
+            if (allMasters == null || allMasters.Count == 0)
+            {
+                removeWD = true;
+            }
 
             return removeWD;
         }
