@@ -480,6 +480,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
       //see if the comma-delimited option was selected
       var csvCreated = false;
       var htmlCreated = false;
+      overwrite = MessageBoxResult.None;
       CheckFileExistence();
       if (overwrite != MessageBoxResult.Cancel)
       {
@@ -576,8 +577,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         //user chose to overwrite, so delete the file(s)
         try
         {
-          File.Delete(txtFilePath);
-          File.Delete(htmFilePath);
+          if (CommaDelimitedFileChecked)
+            File.Delete(txtFilePath);
+          if (CreateWebFileChecked)
+            File.Delete(htmFilePath);
         }
         catch(Exception e)
         {
