@@ -631,7 +631,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
              */
             if (AllFound != null && AllFound.Count > 0)
             {
-                foreach (var found in AllFound.Where(adt => !(adt.Item1.Contains(sPath) && (adt.Item2.Contains(ApplicationSetting.FullSearchTerm) || sPath.Contains(ApplicationSetting.FullSearchTerm))))
+                foreach (var found in AllFound.Where(adt => adt.Item1 == sPath || adt.Item2.Contains(ApplicationSetting.FullSearchTerm) || sPath.Contains(ApplicationSetting.FullSearchTerm))
                             .ToList())
                 {
                     AllFound.Remove(found);
