@@ -117,7 +117,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 }
             }
 
-            if (retSections.Count == 0)
+            if (retSections.Count == 0 && Sections != null)
             {
                 if (bSiDocsToo)
                 {
@@ -608,7 +608,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         /// </summary>
         private void MoveIntoView()
         {
-            if ((((System.Windows.Application.Current.MainWindow.Top + System.Windows.Application.Current.MainWindow.Height) / 2) > SystemParameters.VirtualScreenHeight))
+            if (((System.Windows.Application.Current.MainWindow.Top + (System.Windows.Application.Current.MainWindow.Height / 2)) > SystemParameters.VirtualScreenHeight))
             {
                 System.Windows.Application.Current.MainWindow.Top = SystemParameters.VirtualScreenHeight - System.Windows.Application.Current.MainWindow.Height;
             }
