@@ -152,7 +152,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
 		public void MoveColumnUpSelect()
 		{	
-			if (SelectedIndex != 0)
+			if (SelectedIndex > 0)
 			{
 				ColumnsList.Move(SelectedIndex, SelectedIndex - 1);
 				ListBoxFocus = true;
@@ -161,7 +161,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
 		public void MoveColumnDownSelect()
 		{
-			if (SelectedIndex < ColumnsList.Count - 1)
+			if (SelectedIndex >= 0 && SelectedIndex < ColumnsList.Count - 1)
 			{
 				ColumnsList.Move(SelectedIndex, SelectedIndex + 1);
 				ListBoxFocus = true;
@@ -293,6 +293,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 	  if (!string.IsNullOrEmpty(colorKey))
 	  {  //We found the columns key so set the value in KeyVals
 		keyVals = colorKey;
+      }
+      else if (!Defaults.DefaultFrontEndColumns.TryGetValue(keyName, out keyVals))
+      {
+        keyVals = "Name,120";
       }
 
       string[] colValues = keyVals.Split(',');
