@@ -38,6 +38,12 @@ public sealed class TrulyObservableCollection<T> : ObservableCollection<T>
         }
     }
 
+    protected override void ClearItems()
+    {
+        foreach (T item in this) { item.PropertyChanged -= ItemPropertyChanged; }
+        base.ClearItems();
+    }
+
     private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         NotifyCollectionChangedEventArgs args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, sender, sender, this.IndexOf((T)sender));
