@@ -326,6 +326,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 var repository = new TemplateRepository();
                 bSuccess = repository.CreateNewSiDocument(fullFileName, TemplateName, TemplateTitle);
             }
+            else
+            {
+                bSuccess = false;
+            }
             return bSuccess;
         }
         
