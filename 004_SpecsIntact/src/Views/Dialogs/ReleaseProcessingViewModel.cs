@@ -277,12 +277,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 message2 += msg.Message;
             }
 
-            if (string.IsNullOrEmpty(message2))
+            if (success && string.IsNullOrEmpty(message2))
             {
                 message2 = string.Format("Release processing complete for {0} {1}.", IsMaster ? "Master" : "Job", SelectedProject.Name);
                 dialogService.ShowMessageBox(this, message2, "Release Processing", MessageBoxButton.OK, MessageBoxImage.Information);
             }
-            else
+            else if (!string.IsNullOrEmpty(message2))
             {
                 dialogService.ShowMessageBox(this, message2, "Release Processing", MessageBoxButton.OK, MessageBoxImage.Error);
                 success = false;
