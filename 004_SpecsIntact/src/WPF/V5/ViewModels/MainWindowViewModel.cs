@@ -535,7 +535,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                     this.SelectedProject.Sections.Remove(removesection);
                                 
                                 if (FoundSections != null && FoundSections.Count > 1)
-                                    FoundSections.Remove(FoundSections.Where(i => i.Name == removesection.Name).Single());
+                                    FoundSections.Remove(FoundSections.Where(i => i.Name == secName).SingleOrDefault());
                             }
 
                             if (this.SelectedTreeItem.BaseType == "Result Files")
