@@ -406,6 +406,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 else
                 {
                     hasFoundFilesFolder.Add("Jobs");
+                    return;
                 }
             }
             else
