@@ -69,7 +69,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 				SpecifiersProperties1.Add(specifiersProperties[i]);
 			}
 
-			for (int i = 25; i < specifiersProperties.Length - 1; i++)
+			for (int i = 25; i < specifiersProperties.Length; i++)
 			{
 				SpecifiersProperties2.Add(specifiersProperties[i]);
 			}
