@@ -967,6 +967,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
                     else
                     {
+                        valid = false;
                         string errMess = string.Empty;
                         foreach(Msg msg in scheduleMsgs)
                         {
