@@ -763,9 +763,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         string divisionSpecifier = string.Empty;
                         bool useSecSpecifier = true;
 
-                        if (this.SectionPropertiesVM.SelectedSection.Division != null)
+                        if (this.LastSelectedSection.Division != null)
                         {
-                            int divNumber = this.divisionRepository.GetDivisionNumber(this.SectionPropertiesVM.SelectedSection.Name);
+                            int divNumber = this.divisionRepository.GetDivisionNumber(this.LastSelectedSection.Name);
                             if (divNumber >= 0 && divNumber < 50) //work around for not showing TSV div specifiers in list but indicates what specifier is used based on the 
                             {
                                 divisionSpecifier = this.SelectedProject.DivisionSpecifiers[divNumber];
@@ -792,7 +792,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                                 if (this.SectionPropertiesVM.SelectedSpecifierText == divisionSpecifier || string.IsNullOrEmpty(this.SectionPropertiesVM.SelectedSpecifierText))
                                 {
-                                    string fullFilePath = Path.Combine(this.SelectedProject.PropertiesFilesPath, this.SectionPropertiesVM.SelectedSection.PropertiesFilename);
+                                    string fullFilePath = Path.Combine(this.SelectedProject.PropertiesFilesPath, this.LastSelectedSection.PropertiesFilename);
                                     this.sectionRepository.DeleteSectionPropertyFromPropFile(fullFilePath, "SectionSpecifier");
                                     useSecSpecifier = false;
                                     this.bChangesMade = true;
