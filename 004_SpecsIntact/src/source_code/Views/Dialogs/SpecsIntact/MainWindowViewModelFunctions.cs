@@ -70,7 +70,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels {
 									content = "SpecsIntact could not connect to the SpecsIntact website.  Your internet connection or the SpecsIntact website might be unavailable.  We will try again the next time you start up SpecsIntact.";
 									TaskDialogUFGS(instruction, content, verificationText, downloadDirectory, raUFGSURL, ufgsSize, icon,true);
 								}
-								if (respondAll && (dateCompare >= 0)) {
+								if (respondAll && !string.IsNullOrEmpty(raUFGSURL) && (dateCompare >= 0)) {
 									instruction = "Your version of the UFGS is " + (dateCompare == 0 ? "the most current available." : "newer than the current web release.");
 									content = dateCompare == 0 ? "You have the most current version of the UFGS." : "You have a newer version of the UFGS.";
 									verificationText = string.Empty;
