@@ -240,7 +240,6 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
         /// <summary>
         /// Duplicate the PublishFolder location if it exists.  New Published folder for Master is relative to project path like all other Jobs.
-        /// This fixed Work Package #13390 - Duplicating a Project is not copying the Published folder correctly
         /// (So even though this looks like it is duplicating a whole folder, we are only duplicating whole folder because it is
         /// the right thing to ensure all files are included and we are not missing new files in future releases.
         /// We want to only duplicaet the files within the /prntdata/pdf or /prntdata/word folders, but not other possible files (such as .spl files).
@@ -385,7 +384,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (result == string.Empty)
             {
                 // Now that we have renamed the Job or Master (yes, even Masters keep these settings properties),
-                // it is time to update /Properties/SitMru.ini App setings. This is associated with Work Package 12002.
+                // it is time to update /Properties/SitMru.ini App setings.
                 // to verify everything is OK
                 if (project.IsMaster)
                 {
@@ -728,8 +727,6 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             /// 
             /// Note that this does not change the project in SiTLaunchControl sit ini file or the SiMGR application. This function should only be called from SIT ULI
             /// to so it can change its perspective of what the working directory is.
-            /// 
-            /// /// This fixed Work Package #13493
             /// </summary>
             public string ChangeProjectWorkingDirectory(string source, string target, Project proj)
         {
@@ -990,7 +987,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     File.Move(file, targetstring);
                 }
 
-                // Work Package #12746 - For word documents, we will also pick up and move files with a .doc extension
+                // For word documents, we will also pick up and move files with a .doc extension
 
                 if (filepatern == @"*.docx")
                 {

@@ -474,7 +474,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
             if (string.IsNullOrEmpty(strError))
             {
-                // SCF-122 - root of drive
+                // root of drive
                 strError = CheckIfNested_2(workingDir);
                 if (!string.IsNullOrEmpty(strError))
                     return strError;
