@@ -475,7 +475,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (string.IsNullOrEmpty(strError))
             {
                 // root of drive
-                strError = CheckIfNested_2(workingDir);
+                strError = CheckIfDriveRoot(workingDir);
                 if (!string.IsNullOrEmpty(strError))
                     return strError;
             }
@@ -483,7 +483,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (string.IsNullOrEmpty(strError))
 
             {
-                strError = CheckIfNested_4(wdPathToTest);
+                strError = CheckIfNestedInOrAroundWorkingDirectory(wdPathToTest);
             }
             return strError;
         }
@@ -517,7 +517,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             SetDefaultUnavailable();
         }
 
-        private string CheckIfNested_2(string wdPathToTest) // is it root of drive?
+        private string CheckIfDriveRoot(string wdPathToTest) // is it root of drive?
         {
             string strError = string.Empty;
             if (wdPathToTest.Length <= 3)
@@ -527,7 +527,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             return strError;
         }
 
-        private string CheckIfNested_4(string wdPathToTest)
+        private string CheckIfNestedInOrAroundWorkingDirectory(string wdPathToTest)
         {
             string strError = string.Empty;
             wdPathToTest = wdPathToTest.ToLower();
