@@ -285,13 +285,11 @@ namespace Lorvavex.Solveno.SIExplorer.Common
                 return sInput;
             }
 
-            string result = new string((
+            return new string((
                     from c in sInput
                     where !char.IsControl(c)
                     select c
                 ).ToArray());
-
-            return result;
         }
 
         public static string NoControlOrBadXMLChars(this string sInput)
@@ -301,13 +299,11 @@ namespace Lorvavex.Solveno.SIExplorer.Common
                 return sInput;
             }
 
-            string result = new string((
+            return new string((
                     from c in sInput
                     where !char.IsControl(c) && BADXMLCHARS.IndexOf(c) == -1
                     select c
                 ).ToArray());
-
-            return result;
         }
 
         public static bool PathEqualsIgnoreCase(this string path1, string path2)

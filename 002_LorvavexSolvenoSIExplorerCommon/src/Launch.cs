@@ -194,10 +194,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         /// <returns></returns>
         public static string GetEditorResults(string hive, string keyName)
         {
-            string result = string.Empty;
-            RegistryFunctions r = new RegistryFunctions();
-            result = r.GetSingleKeyValue(hive, keyName);
-            return result;
+            return new RegistryFunctions().GetSingleKeyValue(hive, keyName);
         }
 
         public static int EditorSearchReplace(string sFileName, bool bReplaceInNotes = true)
@@ -244,7 +241,6 @@ namespace Lorvavex.Solveno.SIExplorer.Common
                 {
                     if (LaunchAndWaitEditor(sFilePath, "/q", sgmlLibWrapper))
                     {
-                        //SA69001
                         iResult = Convert.ToInt32(r.GetSingleKeyValue(@"Software\SpecsIntact\FrontEnd\Settings", siSearchResult, "0"));
                         System.IO.FileInfo fi = new System.IO.FileInfo(sFilePath);
                         if (DateTime.Compare(fi.LastWriteTime, dtStart) < 0)
@@ -410,8 +406,8 @@ namespace Lorvavex.Solveno.SIExplorer.Common
                     Int64 nocache = 1000;
                     try
                     {
-                        var fooUnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                        nocache = (Int64)(DateTime.Now.ToUniversalTime() - fooUnixEpoch).TotalSeconds;
+                        var unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                        nocache = (Int64)(DateTime.Now.ToUniversalTime() - unixEpoch).TotalSeconds;
                     }
                     catch
                     {

@@ -187,16 +187,16 @@ namespace Lorvavex.Solveno.SIExplorer.Common {
             
             try
             {
-                string richEditObjectData = null;
+                string sCvtOpts = null;
                 StringBuilder outBuffer = new StringBuilder(MAX_BUF);
 
                 if (SIGetPSCvtOpts(lpcPDFWorkFolder, lpcPathPDFFile, lpcPathPSFile, outBuffer, MAX_BUF) == 0)
                 {
 
-                    richEditObjectData = outBuffer.ToString();
+                    sCvtOpts = outBuffer.ToString();
 
                 }
-                return richEditObjectData;
+                return sCvtOpts;
             }
             catch
             {

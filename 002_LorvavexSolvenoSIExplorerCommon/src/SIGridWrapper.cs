@@ -21,7 +21,6 @@ namespace Lorvavex.Solveno.SIExplorer.Common
 
         }
 
-        //SA69867
         ~SIGridWrapper()
         {
             Dispose(false);
@@ -32,7 +31,6 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             Dispose(true);
         }
 
-        //SA69867
         public uint SaveTablesToSpreadsheet(string strFileOnly, string strPath, string strFolder, PRTFORMAT pFormat)
         {
             uint uiResult = 0;
@@ -48,7 +46,6 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return uiResult;
         }
 
-        //SA69867
         protected virtual void Dispose(bool bDisposing)
         {
 

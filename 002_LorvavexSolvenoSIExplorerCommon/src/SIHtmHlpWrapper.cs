@@ -41,7 +41,6 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             this.helpFilePath = helpFilePath;
         }
 
-        //SA69867
         ~SIHtmHlpWrapper()
         {
             Dispose(false);
@@ -69,7 +68,6 @@ namespace Lorvavex.Solveno.SIExplorer.Common
 
 
 
-        //SA69867
         protected virtual void Dispose(bool bDisposing)
         {
 

@@ -12,11 +12,11 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         private const string ApplicationName = "SIEditor";              // Application key used for retrieving SIEditor default INI values
         private const string INIFileName = "specsgml.ini";              // Filename with path of the SIEditor INI
 
-        private const string ApplicationName2 = "DESKTOP";              // Application key used for retrieving SIWebsite default INI values
-        private const string INIFileName2 = "section.ini";              // Filename with path of the SIWebsite INI
+        private const string DesktopIniSection = "DESKTOP";              // Application key used for retrieving SIWebsite default INI values
+        private const string SectionIniFileName = "section.ini";              // Filename with path of the SIWebsite INI
 
-        private const string ApplicationName3 = "SIWebsite";          // Application key for retrieving Alternative URLs values from INI, etc.
-        private const string INIFileName3 = "alternateWebURL.ini";  // Filename with path of the alternate URLs INI file.
+        private const string AlternateUrlIniSection = "SIWebsite";          // Application key for retrieving Alternative URLs values from INI, etc.
+        private const string AlternateUrlIniFileName = "alternateWebURL.ini";  // Filename with path of the alternate URLs INI file.
 
         private const int MAXBUFFERSIZE = 256;                          // Maximum size of the buffer.
         private const short ALLOPTS     = 1;                            // Print all options
@@ -293,13 +293,11 @@ namespace Lorvavex.Solveno.SIExplorer.Common
 
         public uint GetProfileInt(string keyName, int defaultValue)
         {
-            uint nuint = GetOurProfileInt(
+            return GetOurProfileInt(
                 ApplicationName,        // application
                 keyName,                // keyName
                 defaultValue,           // default
                 INIFileName);           // alias INI
-
-            return nuint;
         }
 
         public string GetProfileString(string keyName, string defaultValue)
@@ -315,12 +313,12 @@ namespace Lorvavex.Solveno.SIExplorer.Common
         /// <returns>String: composed of fully valid string or an empty string</returns>
         public string GetProfileStringAlternateURLs(string keyName, string defaultValue)
         {
-            return GetProfileStringFile(keyName, defaultValue, ApplicationName3, INIFileName3);
+            return GetProfileStringFile(keyName, defaultValue, AlternateUrlIniSection, AlternateUrlIniFileName);
         }
 
         public bool SetProfileStringAlternateURLs(string keyName, string newValue)
         {
-            return SetProfileString(ApplicationName3, keyName, newValue, INIFileName3);
+            return SetProfileString(AlternateUrlIniSection, keyName, newValue, AlternateUrlIniFileName);
         }
 
         /// <summary>
@@ -391,7 +389,7 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             return bSuccess;
         }
 
-        public bool SetAnyProfileInt(string keyName, int value, string iniFileName = INIFileName2, string applicationName = ApplicationName2)
+        public bool SetAnyProfileInt(string keyName, int value, string iniFileName = SectionIniFileName, string applicationName = DesktopIniSection)
         {
             bool bSuccess = true;
             uint uSuccess = WriteOurProfileInt(applicationName, keyName, value, iniFileName);
@@ -754,8 +752,8 @@ namespace Lorvavex.Solveno.SIExplorer.Common
             try
             {
                 DateTime dtSaveStart = DateTime.Now;
-                string sSaveFile = sProjPath + (pFormat.Type == 1 ? "\\pulldata\\" : "\\prntdata\\"); // path to save file
-                sSaveFile += (sFileName == String.Empty ? (pFormat.Type == 1 ? "wjob.dft" : "wmaster.dft") : sFileName); // full path and name of file.
+                string sSaveFile = sProjPath + (pFormat.Type == (short)ProjectType.Job ? "\\pulldata\\" : "\\prntdata\\"); // path to save file
+                sSaveFile += (sFileName == String.Empty ? (pFormat.Type == (short)ProjectType.Job ? "wjob.dft" : "wmaster.dft") : sFileName); // full path and name of file.
 
                 // Save the print settings.
                 SavePrntCnfg(sProjName, sProjPath, ref pFormat, sFileName);

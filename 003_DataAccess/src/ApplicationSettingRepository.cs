@@ -193,10 +193,10 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             var path = string.Empty;
             try
             {
-                var uMRLFolderPath = GetSingleSetting("Supp Ref Path");
-                if (uMRLFolderPath != null)
+                var suppRefPath = GetSingleSetting("Supp Ref Path");
+                if (suppRefPath != null)
                 {
-                    path = uMRLFolderPath.ToString().ToLower().Replace("\\supp.ref", String.Empty);
+                    path = suppRefPath.ToString().ToLower().Replace("\\supp.ref", String.Empty);
                 }
             }
             catch (Exception e)
@@ -284,80 +284,80 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         public bool SaveFileSettings(ApplicationSettings applicationSetting)
         {
             var regSetting = GetAll();
-            var oldUMRLPath = string.Empty;
-            var newUMRLPath = string.Empty;
+            var oldPath = string.Empty;
+            var newPath = string.Empty;
             bool umrlMoved = false;
             bool suppFileMoved = false;
             bool iniFileMoved = false;
             bool templatePathChanged = false;
 
-            oldUMRLPath = regSetting.UMRLFolderPath + "\\umrl.ref";
-            newUMRLPath = (String)applicationSetting.UMRLFolderPath;
-            if (!newUMRLPath.EndsWith(".ref"))
+            oldPath = regSetting.UMRLFolderPath + "\\umrl.ref";
+            newPath = applicationSetting.UMRLFolderPath;
+            if (!newPath.EndsWith(".ref"))
             {
-                newUMRLPath += "\\umrl.ref";
+                newPath += "\\umrl.ref";
             }
-            if (newUMRLPath.ToLower() != oldUMRLPath.ToLower())
+            if (newPath.ToLower() != oldPath.ToLower())
             {
-                umrlMoved = MoveFile(oldUMRLPath, newUMRLPath);
+                umrlMoved = MoveFile(oldPath, newPath);
             }
             if (umrlMoved)
             {
-                oldUMRLPath = regSetting.UMRLFolderPath;
-                if (oldUMRLPath.EndsWith(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase))
+                oldPath = regSetting.UMRLFolderPath;
+                if (oldPath.EndsWith(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    oldUMRLPath = oldUMRLPath.Left(oldUMRLPath.IndexOf(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase));
+                    oldPath = oldPath.Left(oldPath.IndexOf(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase));
                 }
-                newUMRLPath = applicationSetting.UMRLFolderPath;
-                if (newUMRLPath.EndsWith(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase))
+                newPath = applicationSetting.UMRLFolderPath;
+                if (newPath.EndsWith(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    newUMRLPath = newUMRLPath.Left(newUMRLPath.IndexOf(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase));
+                    newPath = newPath.Left(newPath.IndexOf(@"\umrl.ref", StringComparison.CurrentCultureIgnoreCase));
                 }
-                if (File.Exists(oldUMRLPath + "\\umsl.lst"))
+                if (File.Exists(oldPath + "\\umsl.lst"))
                 {
-                    MoveFile(oldUMRLPath + "\\umsl.lst", newUMRLPath + "\\umsl.lst");
+                    MoveFile(oldPath + "\\umsl.lst", newPath + "\\umsl.lst");
                 }
-                if (File.Exists(oldUMRLPath + Defaults.siUMRLLocalDateFilewithBackslash))
+                if (File.Exists(oldPath + Defaults.siUMRLLocalDateFilewithBackslash))
                 {
-                    MoveFile(oldUMRLPath + Defaults.siUMRLLocalDateFilewithBackslash, newUMRLPath + Defaults.siUMRLLocalDateFilewithBackslash);
+                    MoveFile(oldPath + Defaults.siUMRLLocalDateFilewithBackslash, newPath + Defaults.siUMRLLocalDateFilewithBackslash);
                 }
-                if (File.Exists(oldUMRLPath + "\\uSubDefs.ini"))
+                if (File.Exists(oldPath + "\\uSubDefs.ini"))
                 {
-                    MoveFile(oldUMRLPath + "\\uSubDefs.ini", newUMRLPath + "\\uSubDefs.ini");
+                    MoveFile(oldPath + "\\uSubDefs.ini", newPath + "\\uSubDefs.ini");
                 }
             }
 
             //supp file
-            oldUMRLPath = regSetting.SupplementalFolderPath + "\\supp.ref";
-            newUMRLPath = (String)applicationSetting.SupplementalFolderPath;
-            if (!newUMRLPath.EndsWith(".ref"))
+            oldPath = regSetting.SupplementalFolderPath + "\\supp.ref";
+            newPath = applicationSetting.SupplementalFolderPath;
+            if (!newPath.EndsWith(".ref"))
             {
-                newUMRLPath += "\\supp.ref";
+                newPath += "\\supp.ref";
             }
-            if (newUMRLPath.ToLower() != oldUMRLPath.ToLower())
+            if (newPath.ToLower() != oldPath.ToLower())
             {
-                suppFileMoved = MoveFile(oldUMRLPath, newUMRLPath);
+                suppFileMoved = MoveFile(oldPath, newPath);
             }
 
             // move the supp address ref file
-            oldUMRLPath = Path.Combine(regSetting.SupplementalFolderPath, @"suppAddr.ref");
-            newUMRLPath = Path.Combine(Path.GetDirectoryName(newUMRLPath), @"suppAddr.ref");
-            if (newUMRLPath.ToLower() != oldUMRLPath.ToLower())
+            oldPath = Path.Combine(regSetting.SupplementalFolderPath, @"suppAddr.ref");
+            newPath = Path.Combine(Path.GetDirectoryName(newPath), @"suppAddr.ref");
+            if (newPath.ToLower() != oldPath.ToLower())
             {
-                suppFileMoved = MoveFile(oldUMRLPath, newUMRLPath);
+                suppFileMoved = MoveFile(oldPath, newPath);
             }
 
             // INI files
-            oldUMRLPath = regSetting.INIFolderPath;
-            newUMRLPath = (String)applicationSetting.INIFolderPath;
+            oldPath = regSetting.INIFolderPath;
+            newPath = applicationSetting.INIFolderPath;
 
-            if (oldUMRLPath != newUMRLPath)
+            if (oldPath != newPath)
             {
                 iniFileMoved = true;
-                string[] files = Directory.Exists(oldUMRLPath) ? Directory.GetFiles(oldUMRLPath, "*.ini") : new string[0];
+                string[] files = Directory.Exists(oldPath) ? Directory.GetFiles(oldPath, "*.ini") : new string[0];
                 for (int index = 0; index <= (files.Length - 1); ++index)
                 {
-                    MoveFile(files[index], newUMRLPath);
+                    MoveFile(files[index], newPath);
                 }
             }
 
@@ -382,12 +382,12 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
                     if (!String.IsNullOrWhiteSpace(regSetting.TemplatesFolderPath))
                     {
-                        oldUMRLPath = Path.Combine(regSetting.TemplatesFolderPath, "wSection");
-                        newUMRLPath = Path.Combine(applicationSetting.TemplatesFolderPath, "wSection");
-                        woSectionCount = CopyAllFiles(oldUMRLPath, newUMRLPath, "*.tpl");
-                        oldUMRLPath = Path.Combine(regSetting.TemplatesFolderPath, "wFormat");
-                        newUMRLPath = Path.Combine(applicationSetting.TemplatesFolderPath, "wFormat");
-                        woFormatCount = CopyAllFiles(oldUMRLPath, newUMRLPath, "*.tpl");
+                        oldPath = Path.Combine(regSetting.TemplatesFolderPath, "wSection");
+                        newPath = Path.Combine(applicationSetting.TemplatesFolderPath, "wSection");
+                        woSectionCount = CopyAllFiles(oldPath, newPath, "*.tpl");
+                        oldPath = Path.Combine(regSetting.TemplatesFolderPath, "wFormat");
+                        newPath = Path.Combine(applicationSetting.TemplatesFolderPath, "wFormat");
+                        woFormatCount = CopyAllFiles(oldPath, newPath, "*.tpl");
                     }
 
                     templatePathChanged = true;
@@ -401,19 +401,19 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 {
                     if (umrlMoved)
                     {
-                        SetRegistrySetting("UMRL Path", ((String)applicationSetting.UMRLFolderPath + "\\umrl.ref").ToLower(), registryApplicationSettings);
+                        SetRegistrySetting("UMRL Path", (applicationSetting.UMRLFolderPath + "\\umrl.ref").ToLower(), registryApplicationSettings);
                     }
                     if (suppFileMoved)
                     {
-                        SetRegistrySetting("Supp Ref Path", (String)applicationSetting.SupplementalFolderPath + "\\supp.ref", registryApplicationSettings);
+                        SetRegistrySetting("Supp Ref Path", applicationSetting.SupplementalFolderPath + "\\supp.ref", registryApplicationSettings);
                     }
                     if (iniFileMoved)
                     {
-                        SetRegistrySetting("Ini Files Path", (String)applicationSetting.INIFolderPath, registryApplicationSettings);
+                        SetRegistrySetting("Ini Files Path", applicationSetting.INIFolderPath, registryApplicationSettings);
                     }
                     if (templatePathChanged)
                     {
-                        SetRegistrySetting("Templates Path", (String)applicationSetting.TemplatesFolderPath, registryApplicationSettings);
+                        SetRegistrySetting("Templates Path", applicationSetting.TemplatesFolderPath, registryApplicationSettings);
                         
                         int wdCount = assumedDefault ? wdRepo.CountActive() : 1;
                         string message = string.Empty;
@@ -746,8 +746,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         /// </example>
         private List<Tuple<string, object, RegistryValueKind>> GetApplicationSettings(string registryHive = FrontEndHive + "Settings")
         {
-            var test = new RegistryFunctions().GetKeyKind(registryHive);
-            return test;
+            return new RegistryFunctions().GetKeyKind(registryHive);
         }
 
         /// <summary>

@@ -318,8 +318,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
             if (!string.IsNullOrEmpty(sText))
             {
-                string strLine = string.Format("{0}{1}{2}", sPrepend, EscapeText(sText), sAppend);
-                sw.WriteLine(strLine);
+                sw.WriteLine(string.Format("{0}{1}{2}", sPrepend, EscapeText(sText), sAppend));
                 bSuccess = true;
             }
 

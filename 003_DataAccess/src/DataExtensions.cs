@@ -246,9 +246,9 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 if (objPptName == "Location" || objPptName == "Contract" || objPptName == "JobStatus")
                     objPptName = "Display" + objPptName;
 
-                var treeitemPpt = typeof(Project).GetProperty(objPptName);
-                if (treeitemPpt == null || objValue == null || !treeitemPpt.CanWrite) continue;
-                treeitemPpt.SetValue(proj, objValue, null);
+                var projectPpt = typeof(Project).GetProperty(objPptName);
+                if (projectPpt == null || objValue == null || !projectPpt.CanWrite) continue;
+                projectPpt.SetValue(proj, objValue, null);
 
             }
             return proj;

@@ -24,7 +24,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             List<Specifier> specifierList = repository.GetAll();
          
             // All Divisions with Specifiers Available
-            for (var a = 0; a < 50; a++)
+            for (var a = 0; a < Defaults.NUMBEROFDIVISIONS; a++)
             {
                 var division = new Division();
                 Specifier jobSpecifier = null;

@@ -24,7 +24,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         private WindowParameterPasser parentWindowInfo;
         private bool commaDelimitedFileChecked;
         private string folderPath;
-        private string tailoringOptionData;
+        private string outputFileName;
         private bool isDoNotColorRows;
         private bool useColorChecked;
         private bool isBySectionNumber;
@@ -37,7 +37,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             parentWindowInfo = p;
             commaDelimitedFileChecked = comma;
             folderPath = path;
-            tailoringOptionData = fName;
+            outputFileName = fName;
             isDoNotColorRows = doNotColor;
             useColorChecked = useColor;
             isBySectionNumber = isSection;
@@ -93,7 +93,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (lines.Count > 0)
             {
 
-                string fullpath = folderPath + tailoringOptionData + ".htm";
+                string fullpath = folderPath + outputFileName + ".htm";
                 string fileHeaderInit = "<?HTM version='1.0'?>";
                 fileHeaderInit = fileHeaderInit + "<!DOCTYPE html PUBLIC '-//W3C//DTD XHTML 1.0 Strict//EN' 'http://www.w3.org/TR/xhtml1/DTD/xhtml1-strict.dtd'>";
                 fileHeaderInit = fileHeaderInit + "<html HTMns='http://www.w3.org/1999/xhtml' lang='en' HTM:lang='en'>";
@@ -176,8 +176,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
                         for (int i = 0; i < 9; i++)
                         {
-                            string fixItUp = classNames[i].Replace(";", ";" + "\n").Replace("{", "\n" + "{" + "\n").Replace("}", "}" + "\n");
-                            outfile.WriteLine(fixItUp);
+                            outfile.WriteLine(classNames[i].Replace(";", ";" + "\n").Replace("{", "\n" + "{" + "\n").Replace("}", "}" + "\n"));
                         }
 
                         outfile.WriteLine(colsDefn.Replace(">", ">" + "\n"));
@@ -193,7 +192,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                         outfile.WriteLine(replaceWithData);
 
                         int counter = 1;
-                        int perThousandCtr = 0;
+                        int rowsWritten = 0;
                         string prevSectionNumber = SplitCSV(lines.First())[0];
 
                         string oddRowA = "DataRow_1_A'>\n";
@@ -267,7 +266,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                                     thisRow = oddRowA;
                                 }
                             }
-                            else if ((this.isEveryNumRow) && (perThousandCtr >= 1) && ((perThousandCtr % this.rowNumber) == 0))
+                            else if ((this.isEveryNumRow) && (rowsWritten >= 1) && ((rowsWritten % this.rowNumber) == 0))
                             {
                                 if (thisRow == oddRowA)
                                 {
@@ -298,7 +297,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
                             outfile.WriteLine(tr);
                             counter++;
-                            perThousandCtr++;
+                            rowsWritten++;
                             prevSectionNumber = fields[0];
                         }
 
@@ -327,7 +326,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
             if (String.IsNullOrEmpty(randomFileName))
             {
-                fullpath = folderPath + tailoringOptionData + ".txt";
+                fullpath = folderPath + outputFileName + ".txt";
             }
             else
             {
@@ -356,7 +355,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         {
             bool bRet = false;
 
-            string fileNameWOPath = tailoringOptionData + ".txt";
+            string fileNameWOPath = outputFileName + ".txt";
             int iColor = 0;
 
             if (this.useColorChecked)
@@ -490,7 +489,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             }
             else
             {
-                retVal = folderPath + tailoringOptionData + ".txt";
+                retVal = folderPath + outputFileName + ".txt";
             }
 
             return retVal;

@@ -17,7 +17,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
         private WindowParameterPasser parentWindowInfo;
         private string folderPath;
-        private string tailoringOptionData;
+        private string outputFileName;
         private bool useColorChecked;
         private bool isBySectionNumber;
         private bool isEveryNumRow;
@@ -35,7 +35,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         {
             this.parentWindowInfo = p;
             this.folderPath = path;
-            this.tailoringOptionData = fName;
+            this.outputFileName = fName;
             this.useColorChecked = useColor;
             this.isBySectionNumber = isSection;
             this.isEveryNumRow = isEveryRow;
@@ -48,7 +48,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         /// </summary>
         public bool CreateCSVFile(string randomFileName = null)
         {
-            string fullpath = this.folderPath + (string.IsNullOrEmpty(randomFileName) ? this.tailoringOptionData : randomFileName) + ".txt";
+            string fullpath = this.folderPath + (string.IsNullOrEmpty(randomFileName) ? this.outputFileName : randomFileName) + ".txt";
 
             try
             {
@@ -75,7 +75,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         /// </summary>
         public bool CreateWebFile()
         {
-            string fullpath = this.folderPath + this.tailoringOptionData + ".htm";
+            string fullpath = this.folderPath + this.outputFileName + ".htm";
 
             // ReportHeader, ColumnHeader, DataRow_1_A, DataRow_2_A
             string[] sets = this.useColorChecked

@@ -137,7 +137,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             job.SubType = jobOthRecord.SubType == 1 ? true : false;
             job.Location = jobOthRecord.Location.Denullify();
             job.ViewPrefs = (uint)jobOthRecord.ViewPrefs;
-            job.CSIFormatCurrent = ((job.ViewPrefs & 0x10000000u) == 0x10000000u);
+            job.CSIFormatCurrent = ((job.ViewPrefs & (uint)VIEWPREFS.VP_CSI_CURRENT) == (uint)VIEWPREFS.VP_CSI_CURRENT);
             job.Comments = jobOthRecord.Cmnts.Denullify();
             string specifier = jobOthRecord.specifier.Denullify() + jobOthRecord.specifiers1749.Denullify();
             job.DivisionSpecifiers = specifier.Denullify().Split('|');
@@ -158,7 +158,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             if (string.IsNullOrEmpty(jobDrvInfo))
             {
                 job.PrimaryMaster = "UNKNOWN";
-                job.SubmittalRegisterFormat = 4;
+                job.SubmittalRegisterFormat = (int)SubmittalRegister.UFGS;
                 jobDrvInfo = "UNKNOWN" + '\0' + "4";
                 CreatewJobDrvFile(job);
             }
@@ -650,15 +650,15 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         private void CreateJobOtlFile(Job job)
         {
             //Creating job outline
-            string DivisionName = string.Format("{0, -8}", job.SelectedMaster.Name);
+            string paddedSource = string.Format("{0, -8}", job.SelectedMaster.Name);
             List<string> outlinelist = new List<string>();
-            outlinelist.Add(" <" + DivisionName + ": DIVISION 01 GENERAL REQUIREMENTS");
+            outlinelist.Add(" <" + paddedSource + ": DIVISION 01 GENERAL REQUIREMENTS");
             string path = job.SelectedMaster.Path;
             foreach (Section section in job.Sections)
             {
                 if (System.IO.File.Exists(string.Format(SectionPathName, path, section.Name)))
                 {
-                    outlinelist.Add(" >" + DivisionName + ":  " + string.Format("{0, -15}", section.Name) + string.Format("{0, -25}", section.Title));
+                    outlinelist.Add(" >" + paddedSource + ":  " + string.Format("{0, -15}", section.Name) + string.Format("{0, -25}", section.Title));
                 }
             }
             Extensions.CreateFile(job.SectionsPath + @"\JOB.OTL", outlinelist.ToArray());
@@ -672,7 +672,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             drvString = new string(' ', 6) + drvString + job.SubmittalRegisterFormat.ToString() + '\0' + '\0';
             drvString = drvString + Environment.NewLine + job.PrimaryMaster + '\0' + job.SubmittalRegisterFormat.ToString();
             string szDRVPullTableFile = string.Empty;
-            if (!string.IsNullOrWhiteSpace(drvString.ToString()))
+            if (!string.IsNullOrWhiteSpace(drvString))
             {
                 if (job.Path.Trim().EndsWith("\\"))
                 {
@@ -681,7 +681,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 szDRVPullTableFile = job.SectionsPath + @"\wjob.drv";
                 try
                 {
-                    Extensions.CreateFile(szDRVPullTableFile, drvString.ToString());
+                    Extensions.CreateFile(szDRVPullTableFile, drvString);
                 }
                 catch (Exception ex)
                 {
@@ -948,12 +948,12 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 {
                     DivisionRepository divRepo = new DivisionRepository();
                     Section section = newSections.FirstOrDefault();
-                    int num = divRepo.GetDivisionNumber(section.Name);
-                    string divisionName = divRepo.GetDivisionTitle(num, true, true);
+                    int divisionNumber = divRepo.GetDivisionNumber(section.Name);
+                    string divisionName = divRepo.GetDivisionTitle(divisionNumber, true, true);
                     string source = section.Source;
-                    string str4 = string.Format(" <{0,-8}: {1}", source, divisionName.Trim());
-                    list.Add(str4);
-                    string str3 = string.Empty;
+                    string divisionLine = string.Format(" <{0,-8}: {1}", source, divisionName.Trim());
+                    list.Add(divisionLine);
+                    string sectionLine = string.Empty;
                     foreach (Section item in newSections)
                     {
                         if (string.IsNullOrEmpty(item.Source))
@@ -961,14 +961,14 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
                         if (item.Name.Substring(0, 2) != section.Name.Substring(0, 2))
                         {
-                            num = divRepo.GetDivisionNumber(item.Name);
-                            divisionName = divRepo.GetDivisionTitle(num, true, true);
+                            divisionNumber = divRepo.GetDivisionNumber(item.Name);
+                            divisionName = divRepo.GetDivisionTitle(divisionNumber, true, true);
                             source = item.Source;
-                            str4 = string.Format(" <{0,-8}: {1}", source, divisionName.Trim());
-                            list.Add(str4);
+                            divisionLine = string.Format(" <{0,-8}: {1}", source, divisionName.Trim());
+                            list.Add(divisionLine);
                         }
-                        str3 = string.Format(" >{0,-8}:  {1, -14} {2}", item.Source, item.Name.Trim(), item.Title == null ? string.Empty : item.Title.Trim());
-                        list.Add(str3);
+                        sectionLine = string.Format(" >{0,-8}:  {1, -14} {2}", item.Source, item.Name.Trim(), item.Title == null ? string.Empty : item.Title.Trim());
+                        list.Add(sectionLine);
                         section = item;
                     }
                     string destFileName = jobOutlineFixedPath + ".old";
@@ -978,9 +978,9 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     }
                 }
                 StreamWriter writer = new StreamWriter(jobOutlineFixedPath);
-                foreach (string str5 in list)
+                foreach (string line in list)
                 {
-                    writer.WriteLine(str5);
+                    writer.WriteLine(line);
                 }
                 writer.Close();
             }

@@ -463,7 +463,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 master.Comments = masterHdr.Comments;
                 master.ViewPrefs = (uint)masterHdr.ViewPrefs;
                 
-                const uint mf2004 = 1 << 28;
+                const uint mf2004 = (uint)VIEWPREFS.VP_CSI_CURRENT;
 
                 if (File.Exists(master.Path + @"\mf2004.hdr"))
                 {
@@ -487,8 +487,8 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         /// </summary>
         public Dictionary<string, string> GetMastersFromIni()
         {
-            ApplicationSettingRepository portalRepo = new ApplicationSettingRepository();
-            string iniFilesPath = portalRepo.GetSingleRegistrySetting("Ini Files Path", @"Software\SpecsIntact\FrontEnd\Settings", string.Empty);
+            ApplicationSettingRepository appSettingRepo = new ApplicationSettingRepository();
+            string iniFilesPath = appSettingRepo.GetSingleRegistrySetting("Ini Files Path", @"Software\SpecsIntact\FrontEnd\Settings", string.Empty);
             Dictionary<string, string> mastersFromIni = new Dictionary<string, string>();
             var repo = new IniRepository(iniFilesPath + @"\specsgml.ini");
             IEnumerable<string> keys = repo.GetKeys("Masters");
@@ -569,7 +569,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         public void Remove(Master master)
         {
             RegistryFunctions regfcns = new RegistryFunctions();
-            var keys = (Dictionary<string, object>)regfcns.GetKey(MasterHive);
+            var keys = regfcns.GetKey(MasterHive);
             var first = keys.FirstOrDefault(y => y.Key == master.Name);
 
             if (!first.Equals(default(KeyValuePair<string, object>)) && first.Value.ToString().StartsWith(master.Path))
@@ -877,9 +877,9 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 tDate = new String('\0', 8),
             };
 
-            if (master.SubmittalRegisterFormat < 1 || master.SubmittalRegisterFormat > 4)
+            if (master.SubmittalRegisterFormat < (int)SubmittalRegister.Army || master.SubmittalRegisterFormat > (int)SubmittalRegister.UFGS)
             {
-                master.SubmittalRegisterFormat = 4;
+                master.SubmittalRegisterFormat = (int)SubmittalRegister.UFGS;
             }
 
             masterHdr.SubRegFmt = String.Format("{0} ", master.SubmittalRegisterFormat);
@@ -900,7 +900,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 FileSystem.FilePut(2, masterHdr, -1);
 
                 path = String.Format(@"{0}\{1}", master.Path, MF2004File);
-                const int mf2004 = 1 << 28;
+                const int mf2004 = (int)VIEWPREFS.VP_CSI_CURRENT;
 
                 if ((masterHdr.ViewPrefs & mf2004) > 0)
                 {
@@ -949,7 +949,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                             masterHdr.specifiers1749 = reader.BaseStream.Position < reader.BaseStream.Length 
                                 ? Encoding.ASCII.GetString(reader.ReadBytes(990)).Replace("\0", string.Empty).Trim() : string.Empty;
 
-                            const int mf2004 = 1 << 28;
+                            const int mf2004 = (int)VIEWPREFS.VP_CSI_CURRENT;
 
                             if (File.Exists(path + @"\" + MF2004File))
                             {

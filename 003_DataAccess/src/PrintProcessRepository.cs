@@ -157,16 +157,16 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
                 // do not use selected sections here.  just get project section
                 PRTFORMAT pformat = ReadPrintFormat(proj);
-                bool bRepRegZx = CheckBit(pformat.Option, 0x20);
+                bool bReconcileReferences = CheckBit(pformat.Option, 0x20);
                 pformat.Option = 0; //clear all
                 pformat.Format = 0;  //clear all
                 pformat.Format = SetBit(pformat.Format, 0x100, true);
                 pformat.Option = SetBit(pformat.Option, 0x100, true);
                 pformat.Option = SetBit(pformat.Option, 0x02, true);
                 pformat.Option = SetBit(pformat.Option, 0x800000, true);   //0x8000 old hack
-                uint uiVal = proj.ViewPrefs & 0x8000;
+                uint uiVal = proj.ViewPrefs & (uint)VIEWPREFS.VP_ALPHANUM;
                 pformat.Option = SetBit(pformat.Option, 0x40000000, (uiVal != 0));
-                pformat.Option = SetBit(pformat.Option, 0x20, bRepRegZx);
+                pformat.Option = SetBit(pformat.Option, 0x20, bReconcileReferences);
                 pformat.Option = SetBit(pformat.Option, 0x100000, false);
                 pformat.Option = SetBit(pformat.Option, 0x400000, false);
                 pformat.Option = SetBit(pformat.Option, 0x200000, true);  //always do for registers - includes addr
@@ -254,9 +254,9 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 						SIExtendWrapper si = new SIExtendWrapper();
 
 						//check for pspp
-						string sRetVal = string.Empty;
-						string odoc = PStillDefaultPSFile(ref sRetVal);
-						if (odoc == string.Empty && sRetVal != string.Empty)
+						string sPdfFile = string.Empty;
+						string sError = PStillDefaultPSFile(ref sPdfFile);
+						if (sError == string.Empty && sPdfFile != string.Empty)
 						{
 							string[] files = si.SaveOrOpenFile(sDefaultFileName, true, "Save PDF File",
 											"PDF Documents (.pdf)|*.pdf|", "", 0);
@@ -264,7 +264,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 							if (files == null || files.Length == 0 || string.IsNullOrEmpty(files[0]))
 							{
 								bRetVal = false;
-								ErrorLog.LogException(string.Format("Error publishing PDF file: {0}", sRetVal));
+								ErrorLog.LogException(string.Format("Error publishing PDF file: {0}", sPdfFile));
 							}
 							else
 							{
@@ -277,15 +277,15 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 								{
 									File.Delete(ofile);
 								}
-								File.Copy(sRetVal, ofile);
-								File.Delete(sRetVal);
+								File.Copy(sPdfFile, ofile);
+								File.Delete(sPdfFile);
 								Launch.ExternalEditor(ofile, "", true);
 							}
 						}
 						else
 						{
 							bRetVal = false;
-							ErrorLog.LogException(string.Format("Error publishing to PDF:\n{0}", odoc));
+							ErrorLog.LogException(string.Format("Error publishing to PDF:\n{0}", sError));
 						}
 					}
 				}
@@ -1264,7 +1264,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 			pformat.ShortName = proj.Name.Left(13);
 			pformat.Path = proj.Path.Left(264);
 			pformat.Title = proj.Title.Left(65);
-			pformat.Type = (short)((proj is Job) ? 1 : 0);
+			pformat.Type = (short)((proj is Job) ? ProjectType.Job : ProjectType.Master);
 			if (proj is Job)
 			{
 				var job = (Job)proj;
@@ -1324,13 +1324,13 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 			{
 				switch (proj.SubmittalRegisterFormat)
 				{
-					case 1:
+					case (int)SubmittalRegister.Army:
 						pformat.Option = SetBit(pformat.Option, 0x100000, true);
 						break;
-					case 2:
+					case (int)SubmittalRegister.Navy:
 						pformat.Option = SetBit(pformat.Option, 0x200000, true);
 						break;
-					case 3:
+					case (int)SubmittalRegister.LORVAVEX:
 						pformat.Option = SetBit(pformat.Option, 0x400000, true);
 						break;
 					default:
@@ -1345,7 +1345,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 			// 'new for PDF
 			pformat.Option = SetBit(pformat.Option, 0x2000000, pp.PublishToPDF);
 
-			uint uiVal = proj.ViewPrefs & 0x8000;
+			uint uiVal = proj.ViewPrefs & (uint)VIEWPREFS.VP_ALPHANUM;
 			pformat.Option = SetBit(pformat.Option, 0x40000000, uiVal != 0);
 		}
 

@@ -377,7 +377,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             catch (Exception ex)
             {
                 result = string.Format("SpecsIntact was unable to rename {0} {1}.\n\n{2}", project.ProjectTypeNoSpace, project.Name, ex.Message);
-                Console.WriteLine("Exception occurred in ProjectRepository.RenameProject while renaming project folder {0}.\n{1}", (object)sPath, (object)ex.ToString());
+                Console.WriteLine("Exception occurred in ProjectRepository.RenameProject while renaming project folder {0}.\n{1}", sPath, ex.ToString());
                 ErrorLog.LogException(ex);
             }
 
@@ -404,7 +404,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     catch (Exception ex)
                     {
                         result = string.Format("We apologize, but SpecsIntact was unable to update its Master settings correctly after renaming the Master.  The new Master folder is {0}, but this Master may not be connected.  Please check your connected Masters, or contact SpecsIntact support.", sPath);
-                        Console.WriteLine("Exception occurred in ProjectRepository.RenameProject while updating Master registy settings for {0}.\n{1}", (object)newFolderPath, (object)ex.ToString());
+                        Console.WriteLine("Exception occurred in ProjectRepository.RenameProject while updating Master registy settings for {0}.\n{1}", newFolderPath, ex.ToString());
                         ErrorLog.LogException(ex);
                     }
                 }
@@ -741,7 +741,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             //need to remove read-only attribute temporarily from the source files, so we can move them
             List<string> allFiles = Directory.GetFiles(source, "*.*", SearchOption.AllDirectories).ToList();
 
-            bool retVal = RemoveReadOnlyAttribute(allFiles.ToArray());
+            bool hadReadOnlyFiles = RemoveReadOnlyAttribute(allFiles.ToArray());
 
             //Check if any file is locked and save it in a list
             lockedFiles = AreFilesLocked(allFiles.ToArray());
@@ -782,7 +782,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 }
             }
 
-            if (retVal)
+            if (hadReadOnlyFiles)
             {
                 // reset the attribute back to readonly
                 RestoreReadOnlyAttribute(source, bCopied ? target : source);

@@ -1429,10 +1429,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         /// <returns>true for successful delete/Exists</returns>
         public bool DeleteFile(string sFolder, string sFileName)
         {
-            var result = false;
-            string sPath = System.IO.Path.Combine(sFolder, sFileName);
-            result = this.DeleteFile(sPath);
-            return result;
+            return this.DeleteFile(System.IO.Path.Combine(sFolder, sFileName));
         }
 
         /// <summary>
@@ -1610,9 +1607,9 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
             using (var file = new StreamWriter(path))
             {
-                foreach (var vote in tailorRemoved)
+                foreach (var tag in tailorRemoved)
                 {
-                    file.WriteLine(vote);
+                    file.WriteLine(tag);
                 }
             }
         }
@@ -1954,7 +1951,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 {
                     Name = master.Name,
                     IsReadOnly = false,
-                    Type = 0,
+                    Type = SectionTypes.None,
                     PreparingActivity = master.WorkingDirectory,
                     SectionColor = masterColor,
                     FolderVisible = "Visible",
@@ -2060,8 +2057,8 @@ namespace Lorvavex.Solveno.SIExplorer.Data
             section.CsiMasterFormat = section.Name.Contains(' ') ? true : false;
             if (string.IsNullOrEmpty(section.Specifier))
             {
-                section.Specifier = master != null ? ((mydivId >= 0 && (mydivId < 50) && (mydivId < master.DivisionSpecifiers.Count())) ? master.DivisionSpecifiers[mydivId] : string.Empty) :
-                                                    ((mydivId >= 0 && (mydivId < 50) && (mydivId < job.DivisionSpecifiers.Count())) ? job.DivisionSpecifiers[mydivId] : string.Empty);
+                section.Specifier = master != null ? ((mydivId >= 0 && (mydivId < Defaults.NUMBEROFDIVISIONS) && (mydivId < master.DivisionSpecifiers.Count())) ? master.DivisionSpecifiers[mydivId] : string.Empty) :
+                                                    ((mydivId >= 0 && (mydivId < Defaults.NUMBEROFDIVISIONS) && (mydivId < job.DivisionSpecifiers.Count())) ? job.DivisionSpecifiers[mydivId] : string.Empty);
             }
 
             return section;
@@ -2126,8 +2123,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
         private void GetColumnVisibility()
         {
-            string retval = new RegistryFunctions().GetSingleKeyValue(@"Software\SpecsIntact\FrontEnd\Columns", "Sections", string.Empty);
-            this.keyVals = retval;
+            this.keyVals = new RegistryFunctions().GetSingleKeyValue(@"Software\SpecsIntact\FrontEnd\Columns", "Sections", string.Empty);
         }
 
         /// <summary>

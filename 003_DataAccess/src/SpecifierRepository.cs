@@ -42,22 +42,22 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         public void AddNew(Specifier specifier)
         {
             RegistryFunctions registryFunctions = new RegistryFunctions();
-            var fnCalValue = string.Empty;
+            var valueName = string.Empty;
             var startsWithValue = "Specifier";
             var regKey =
                 (from s in registryFunctions.GetKey(SpecifiersHive) where s.Key.StartsWith(startsWithValue) select s)
                     .ToDictionary(pair => pair.Key, pair => pair.Value);
-            var calFcnKey = -1;
+            var highestNumber = -1;
             foreach (var keyValuePair in regKey)
             {
                 var currentVal = Convert.ToInt32(keyValuePair.Key.Replace(startsWithValue, string.Empty));
-                if (currentVal > calFcnKey)
+                if (currentVal > highestNumber)
                 {
-                    calFcnKey = currentVal;
+                    highestNumber = currentVal;
                 }
             }
-            fnCalValue = string.Format("{0}{1}", startsWithValue, calFcnKey = calFcnKey + 1);
-            registryFunctions.AddNewKeyAndValue(SpecifiersHive, fnCalValue, specifier.Name, Microsoft.Win32.RegistryValueKind.String);
+            valueName = string.Format("{0}{1}", startsWithValue, highestNumber = highestNumber + 1);
+            registryFunctions.AddNewKeyAndValue(SpecifiersHive, valueName, specifier.Name, Microsoft.Win32.RegistryValueKind.String);
         }
 
         public void Save(List<Specifier> specifierList)
@@ -81,7 +81,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         public void Remove(Specifier specifier)
         {
             RegistryFunctions registryFunctions = new RegistryFunctions();
-            var fnCalValue = string.Empty;
+            var valueName = string.Empty;
             var regKey = registryFunctions.GetKey(SpecifiersHive).ToDictionary(pair => pair.Key, pair => pair.Value);
             var subject = (from y in regKey where y.Value.ToString() == specifier.Name select y).FirstOrDefault();
             registryFunctions.RemoveKey(SpecifiersHive, subject.Key);

@@ -569,10 +569,10 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
         public int GetExcelVersion()
         {
-            int iWordVersion = CheckRegistryForOfficeVersion("excel.exe");
-            if (iWordVersion == 0)
-                iWordVersion = CheckVersionByType("Excel.Application");
-            return iWordVersion;
+            int iExcelVersion = CheckRegistryForOfficeVersion("excel.exe");
+            if (iExcelVersion == 0)
+                iExcelVersion = CheckVersionByType("Excel.Application");
+            return iExcelVersion;
         }
 
         public int GetWordVersion()

@@ -72,7 +72,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         /// <returns>List of Templates</returns>
         public List<Template> GetAll(string workingDirectory = "")
         {
-            List<Template> lstFomentedTemplates = new List<Template>();
+            List<Template> lstTemplates = new List<Template>();
 
             try
             {
@@ -87,7 +87,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                     if (retval != null && !string.IsNullOrEmpty(retval.ToString()))
                     {
                         string sPath = System.IO.Path.Combine(retval.ToString(), "wSection");
-                        lstFomentedTemplates.AddRange(GetTemplates(sPath, "Section", true));
+                        lstTemplates.AddRange(GetTemplates(sPath, "Section", true));
                     }
                     else
                     {
@@ -104,7 +104,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                         System.IO.Directory.CreateDirectory(sPath);
                     }
 
-                    lstFomentedTemplates.AddRange(GetTemplates(sPath, "Section", true));
+                    lstTemplates.AddRange(GetTemplates(sPath, "Section", true));
                 }
             }
             catch (Exception ex)
@@ -112,7 +112,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 ErrorLog.LogException(ex);
             }
 
-            return lstFomentedTemplates;
+            return lstTemplates;
         }
 
         /// <summary>

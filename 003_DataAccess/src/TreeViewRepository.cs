@@ -319,7 +319,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         /// <returns>to be populated TreeNode</returns>
         private TreeItem CreateTopNode(string basetype)
         {
-            TreeItem retval = new TreeItem()
+            return new TreeItem()
             {
                 Name = basetype,
                 BaseType = basetype,
@@ -338,8 +338,6 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 ChildrenLoaded = true,
                 ViewModelCalledFrom = caller
             };
-
-            return retval;
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 String regValue = "DisableConvertPdfWarning";
                 String regStringData = string.Empty;
                 Boolean changedRegEdit = false;
-                Boolean foundRegValue = false;
+                Boolean regValueWasMissing = false;
 
                 using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regVersionPath))
                 {
@@ -141,7 +141,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                         }
                         else
                         {
-                            foundRegValue = true;
+                            regValueWasMissing = true;
                         }
                     }
                     catch (Exception exc)
@@ -172,13 +172,10 @@ namespace Lorvavex.Solveno.SIExplorer.Data
                 var sDOCXOut = sSectionNameWithoutExt + ".docx";
                 var oWordFilePreSP4G = Path.Combine(sWordDirIn, sDOCXOut);
 
-                Word.WdSaveFormat sTargetFormat;
-                sTargetFormat = Word.WdSaveFormat.wdFormatXMLDocument;
-
-                oDoc.SaveAs(FileName: oWordFilePreSP4G, FileFormat: sTargetFormat);
+                oDoc.SaveAs(FileName: oWordFilePreSP4G, FileFormat: Word.WdSaveFormat.wdFormatXMLDocument);
                 oDoc.Close();
 
-                if (foundRegValue)
+                if (regValueWasMissing)
                 {
                     objReg.RemoveKey(regVersionPath, regValue);
                 }

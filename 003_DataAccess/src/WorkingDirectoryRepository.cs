@@ -319,7 +319,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         {
             var registryFunctions = new RegistryFunctions();
 
-            var registryKeyValue = (Dictionary<string, object>)registryFunctions.GetKey(WorkingDirectoryHive);
+            var registryKeyValue = registryFunctions.GetKey(WorkingDirectoryHive);
             var registryKVPair = registryKeyValue.FirstOrDefault(y => y.Key == workingDirectory.Name);
             if (!registryKVPair.Equals(default(KeyValuePair<string, object>)))
             {
@@ -501,9 +501,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
         private Dictionary<string, object> GetWorkingDirectories()
         {
             var registryFunctions = new RegistryFunctions();
-            var registryKeyValue = (Dictionary<string, object>)registryFunctions.GetKey(WorkingDirectoryHive);
-
-            return registryKeyValue;
+            return registryFunctions.GetKey(WorkingDirectoryHive);
         }
 
         private void RemoveAll(List<WorkingDirectory> workingDirectories = null)
