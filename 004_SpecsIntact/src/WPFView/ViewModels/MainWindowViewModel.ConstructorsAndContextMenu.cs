@@ -123,20 +123,20 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private void UFGSReset(string downloadDirectory)
         {
             //back up and delete all mastersect files requested
-            Master masterCMas = new Master();
-            masterCMas = this.masterRepository.GetMaster("UFGS");
-            string sFile1 = masterCMas.Path + @"\UFGS_M.SIB";
-            if (File.Exists(sFile1))
+            Master ufgsMaster = new Master();
+            ufgsMaster = this.masterRepository.GetMaster("UFGS");
+            string sCurrentSIB = ufgsMaster.Path + @"\UFGS_M.SIB";
+            if (File.Exists(sCurrentSIB))
             {
-                string sFile2 = masterCMas.Path + @"\Ufgs_Last.SIB";
+                string sLastSIB = ufgsMaster.Path + @"\Ufgs_Last.SIB";
                 try
                 {
-                    if (File.Exists(sFile2))
+                    if (File.Exists(sLastSIB))
                     {
-                        sFile2.SetFileReadOnly(false);
-                        File.Delete(sFile2);
+                        sLastSIB.SetFileReadOnly(false);
+                        File.Delete(sLastSIB);
                     }
-                    File.Move(sFile1, sFile2);
+                    File.Move(sCurrentSIB, sLastSIB);
                 }
                 catch (Exception e)
                 {

@@ -267,7 +267,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         "We apologize, but SpecsIntact encountered an error while attempting to specify a new {0} folder.  Please try again.\n" +
                         "If this continues, please contact SpecsIntact technical support.",
                         fileExtention == ".pdf" ? "PDF" : "Word");
-                MessageBoxResult result1 = dialogService.ShowMessageBox(this, sMsg, "Error Specifying Folder",
+                dialogService.ShowMessageBox(this, sMsg, "Error Specifying Folder",
                     System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                 ErrorLog.LogException(ex);
                 result = "ERROR";
@@ -894,8 +894,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     ObservableCollection<Section> found = GetFoundSections(SelectedTreeItem.Path); //<- search results
                     string lastSearchTerm = GetLastSearchTerm(SelectedTreeItem.Path);
 
-                    bool result2 = new SearchReplaceRepository().ExportSearch(found, searchTreeItem, lastSearchTerm, outputFile);
-                    if (result2)
+                    if (new SearchReplaceRepository().ExportSearch(found, searchTreeItem, lastSearchTerm, outputFile))
                     {
                         ReloadChildren(searchTreeItem); //any case we need to reload parent's children if we don't know the exported is decendent
 

@@ -43,7 +43,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     case "Windows Explorer":
                         if (SelectedTreeItem.Path == null)
                         {
-                            Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString());
+                            Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
                         }
                         else
                         {
@@ -387,8 +387,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         break;
                 }
 
-                Project proj = node.BaseType == "Master" ? (Project)masterRepository.GetMaster(node.Name) : jobRepository.GetByNameandPath(node.Name, node.Path, bLoadSections);
-                SelectedProject = proj;
+                SelectedProject = node.BaseType == "Master" ? (Project)masterRepository.GetMaster(node.Name) : jobRepository.GetByNameandPath(node.Name, node.Path, bLoadSections);
 
                 if ((SelectedProject.Title != null) && SelectedProject.Title.Contains("ERROR:"))
                 {

@@ -19,7 +19,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 			int intTotalFilesOverWritten = 0;
 			if (rightSideSelectedSections != null && rightSideSelectedSections.Count > 0)
 			{
-                List<Section> NonSectionList = new List<Section>();
+                List<Section> overwrittenSections = new List<Section>();
                 List<Section> selectedSections = rightSideSelectedSections.Where(y => y.Type==SectionTypes.Section).ToList();
                 
 				    List<TreeItem> existingSections = new List<TreeItem>();
@@ -72,7 +72,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                         case "Success":
                                             messageString = string.Empty;
                                             intTotalFilesOverWritten++;
-                                            NonSectionList.Add(secCurrent);
+                                            overwrittenSections.Add(secCurrent);
                                             break;
                                         default:
                                             messageString = string.Empty;
@@ -94,7 +94,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 										messageString = "No Sections were overwritten";
 										break;
 									case 1:
-										Section currentSection = NonSectionList.FirstOrDefault();
+										Section currentSection = overwrittenSections.FirstOrDefault();
 										messageString = " Section " + ((currentSection == null || currentSection.Name == null) ? string.Empty : currentSection.Name + " ") + "has been overwritten";
 										break;
 									default:
@@ -104,7 +104,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 								dialogService.ShowMessageBox(this, messageString, "Confirm Overwrite", MessageBoxButton.OK,MessageBoxImage.Information);
 							}
 
-							if (ApplicationSetting.TailorSections == 1 && NonSectionList.Count > 0)
+							if (ApplicationSetting.TailorSections == 1 && overwrittenSections.Count > 0)
 							{
 								LoadTailoringSectionsWindow("Overwrite");
 							}
@@ -430,33 +430,33 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 		#region Save settings
 		private void SaveApplicationSettings()
 		{
-			string projName = string.Empty;
+			string projPath = string.Empty;
 			//Pluck out just the project in the hierarchy
 			//unless they're in Jobs or Masters.
 			if (SelectedTreeItem != null)
 			{
-				projName = SelectedTreeItem.Path;
+				projPath = SelectedTreeItem.Path;
 				switch (SelectedTreeItem.ItemLevel)
 				{
 					case 0:
-						projName = string.Empty;
+						projPath = string.Empty;
 						break;
 					case 2:
 						if (SelectedTreeItem.Parent != null)
 						{
-							projName = SelectedTreeItem.Parent.Path;
+							projPath = SelectedTreeItem.Parent.Path;
 						}
 						break;
 					case 3:
 						if (SelectedTreeItem.Parent != null && SelectedTreeItem.Parent.Parent != null)
 						{
-							projName = SelectedTreeItem.Parent.Parent.Path;
+							projPath = SelectedTreeItem.Parent.Parent.Path;
 						}
 						break;
 				}
 			}
-			projName = projName.ToUpper();
-			startupRepository.SaveStartupSetting("Last-Used Project", projName);
+			projPath = projPath.ToUpper();
+			startupRepository.SaveStartupSetting("Last-Used Project", projPath);
 		}
 
         private void SaveMainWindowSize()
@@ -475,9 +475,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 + Application.Current.MainWindow.Width.ToString();
             }
 
-            string strKey = Application.Current.MainWindow.Name;
-
-            startupRepository.SetWindowSize(strKey, windowSize);
+            startupRepository.SetWindowSize(Application.Current.MainWindow.Name, windowSize);
         }
         #endregion
 

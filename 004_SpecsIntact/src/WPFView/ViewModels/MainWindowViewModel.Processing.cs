@@ -140,14 +140,14 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     this.dialogService.ShowDialog(this, printProcessingVM);
                     if (printProcessingVM.WindowCloseResult == true)
                     {
-                        TreeItem PathToReload = printProcessingVM.WindowParameter.SelectedTreeItem;
+                        TreeItem treeItemToReload = printProcessingVM.WindowParameter.SelectedTreeItem;
                         if (!string.IsNullOrEmpty(printProcessingVM.WindowParameter.ProjectSubFolder))
                         {
-                            PathToReload = PathToReload.LevelOneAncestorOrSelf;
-                            ExpandTreeItemNode(PathToReload, true);
-                            PathToReload = PathToReload.Children.FirstOrDefaultFromMany(y => y.Children, x => x.Name == printProcessingVM.WindowParameter.ProjectSubFolder);
+                            treeItemToReload = treeItemToReload.LevelOneAncestorOrSelf;
+                            ExpandTreeItemNode(treeItemToReload, true);
+                            treeItemToReload = treeItemToReload.Children.FirstOrDefaultFromMany(y => y.Children, x => x.Name == printProcessingVM.WindowParameter.ProjectSubFolder);
                         }
-                        ReloadWindow(PathToReload, true);
+                        ReloadWindow(treeItemToReload, true);
                     }
                 }
                 else
@@ -170,16 +170,16 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             UIHelper.SetBusyState();
             if (this.SelectedProject != null)
             {
-                TreeItem PathToReload = CurrentProjectTreeItem;
+                TreeItem treeItemToReload = CurrentProjectTreeItem;
                 if (SelectedProject.Sections == null || SelectedProject.Sections.Count == 0)
                 {
                     SelectedProject.Sections = Sections.ToList();
                 }
                 ReleaseProcessingViewModel releaseProcessingVM = new ReleaseProcessingViewModel(this.SelectedProject);
                 this.dialogService.ShowDialog(this, releaseProcessingVM);
-                if (PathToReload != null)
+                if (treeItemToReload != null)
                 {
-                    ReloadWindow(PathToReload, true);
+                    ReloadWindow(treeItemToReload, true);
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             UIHelper.SetBusyState();
             if (this.SelectedProject != null)
             {
-                TreeItem PathToReload = CurrentProjectTreeItem;
+                TreeItem treeItemToReload = CurrentProjectTreeItem;
                 ReferenceProcessingViewModel refVM = new ReferenceProcessingViewModel();
                 WindowParameterPasser wppRef = new WindowParameterPasser();
                 if (SelectedTreeItem != null)
@@ -199,9 +199,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     {
                         SelectedProject.Sections = Sections.ToList();
                     }
-                    wppRef.JoborMaster = PathToReload.BaseType;
-                    wppRef.JoborMasterName = PathToReload.Name;
-                    wppRef.JoborMasterPath = PathToReload.Path;
+                    wppRef.JoborMaster = treeItemToReload.BaseType;
+                    wppRef.JoborMasterName = treeItemToReload.Name;
+                    wppRef.JoborMasterPath = treeItemToReload.Path;
                     wppRef.SelectedTreeItem = SelectedTreeItem;
                     wppRef.ApplicationSettings = ApplicationSetting;
                     refVM.Parent = this;
@@ -214,7 +214,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 }
                 if (refVM.WindowCloseResult == true)
                 {
-                    ReloadWindow(PathToReload, true);
+                    ReloadWindow(treeItemToReload, true);
                 }
             }
         }
@@ -224,22 +224,22 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         public void LoadSearchReplaceWindow()
         {
             UIHelper.SetBusyState();
-            TreeItem PathToReload = SelectedTreeItem;
+            TreeItem treeItemToReload = SelectedTreeItem;
             if (SelectedProject != null && Sections != null && Sections.Count > 0 && SelectedTreeItem != null)
             {
                 if (SelectedTreeItem.ItemLevel == 1 || SelectedTreeItem.Name == "Result Files")
                 {
                     try
                     {
-                        TreeItem SearchReturnPath = CurrentProjectTreeItem;
+                        TreeItem projectTreeItem = CurrentProjectTreeItem;
                         SearchAndReplaceViewModel searchVM = new SearchAndReplaceViewModel();
                         WindowParameterPasser searchWPP = new WindowParameterPasser();
                         if (SelectedTreeItem != null)
                         {
                             searchWPP.SelectedProject = this.SelectedProject;
-                            searchWPP.JoborMaster = SearchReturnPath.BaseType;
-                            searchWPP.JoborMasterName = SearchReturnPath.Name;
-                            searchWPP.JoborMasterPath = SearchReturnPath.Path;
+                            searchWPP.JoborMaster = projectTreeItem.BaseType;
+                            searchWPP.JoborMasterName = projectTreeItem.Name;
+                            searchWPP.JoborMasterPath = projectTreeItem.Path;
                             searchWPP.SelectedTreeItem = SelectedTreeItem;
                             searchWPP.PluralSingularSectionRule = PluralSingularSectionRule;
                             searchWPP.ApplicationSettings = applicationSettings;
@@ -276,9 +276,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         SaveStatus();
                         this.dialogService.ShowDialog(this, searchVM);
                         UIHelper.SetBusyState(false);
-                        int hitCount, sectionsSearched;
-                        hitCount = 0;
-                        sectionsSearched = 0;
+                        int foundSectionCount, occurrenceCount;
+                        foundSectionCount = 0;
+                        occurrenceCount = 0;
                         if (searchVM.WindowCloseResult == true)
                         {
                             RemoveFromAllFound(SelectedProject.Path);
@@ -288,23 +288,23 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                             {
                                 foreach (Section s in searchVM.ParamInfo.FoundSections)
                                 {
-                                    sectionsSearched += s.FoundCount;
+                                    occurrenceCount += s.FoundCount;
                                 }
-                                hitCount = searchVM.ParamInfo.FoundSections.Count;
+                                foundSectionCount = searchVM.ParamInfo.FoundSections.Count;
                                 sCaption = "Occurrences Found";
                                 string fileSingularOrPlural = searchWPP.Sections.Count() == 1 ? "file" : "files";
-                                string foundSingularOrPlural = hitCount == 1 ? "file" : "files";
+                                string foundSingularOrPlural = foundSectionCount == 1 ? "file" : "files";
                                 if (searchVM.ParamInfo.DialogBoolean)
                                 {
-                                    string occurance = hitCount == 1 ? "omits" : "omit";
-                                    sMessage = string.Format("SpecsIntact searched {0} {1} and found {2} {3} that {4} the term '{5}.'", searchWPP.Sections.Count(), fileSingularOrPlural, hitCount, foundSingularOrPlural,
+                                    string occurance = foundSectionCount == 1 ? "omits" : "omit";
+                                    sMessage = string.Format("SpecsIntact searched {0} {1} and found {2} {3} that {4} the term '{5}.'", searchWPP.Sections.Count(), fileSingularOrPlural, foundSectionCount, foundSingularOrPlural,
                                                     occurance, searchVM.ParamInfo.ResultString);
                                 }
                                 else
                                 {
-                                    string occurance = sectionsSearched == 1 ? "time" : "times";
+                                    string occurance = occurrenceCount == 1 ? "time" : "times";
                                     sMessage = string.Format("SpecsIntact searched {0} {1} and {2} the term '{3}' {4} {5} in {6} {7}.", searchWPP.Sections.Count(), fileSingularOrPlural, searchVM.ParamInfo.VerbString,
-                                                searchVM.ParamInfo.ResultString, sectionsSearched, occurance, hitCount, foundSingularOrPlural);
+                                                searchVM.ParamInfo.ResultString, occurrenceCount, occurance, foundSectionCount, foundSingularOrPlural);
                                 }
                             }
                             else
@@ -342,7 +342,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                 AddToAllFound(tpl);
                             }
 
-                            CreateAndSelectFoundFilesFolder(PathToReload, searchVM.ParamInfo.VerbString == "replaced");
+                            CreateAndSelectFoundFilesFolder(treeItemToReload, searchVM.ParamInfo.VerbString == "replaced");
                         }
                     }
                     catch (Exception ex)
@@ -365,7 +365,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         public void LoadColumnHeadersWindow(bool reloadTree = true)
         {
             UIHelper.SetBusyState();
-            TreeItem PathToReload = SelectedTreeItem;
+            TreeItem treeItemToReload = SelectedTreeItem;
             SelectColumnViewModel columnVM = new SelectColumnViewModel();
             WindowParameterPasser columnWPP = new WindowParameterPasser();
             if (SelectedTreeItem != null)
@@ -378,7 +378,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             this.dialogService.ShowDialog(this, columnVM);
             if (columnVM.WindowCloseResult == true)
             {
-                ReloadWindow(PathToReload, true);
+                ReloadWindow(treeItemToReload, true);
             }
         }
         /// <summary>
@@ -390,7 +390,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 this.ShowRenameSIDocuments();
             }
-            TreeItem PathToReload = SelectedTreeItem;
+            TreeItem treeItemToReload = SelectedTreeItem;
             if (SelectedProject != null && SelectedSection != null && SelectedSection.Type == SectionTypes.Section)
             {
                 RenameSectionViewModel renVM = new RenameSectionViewModel();
@@ -428,9 +428,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         var tpl = new Tuple<string, string, ObservableCollection<Section>>(SelectedProject.Path, findString, renVM.ParamInfo.FoundSections);
                         AddToAllFound(tpl);
 
-                        CreateAndSelectFoundFilesFolder(PathToReload, true);
+                        CreateAndSelectFoundFilesFolder(treeItemToReload, true);
                     }
-                    ReloadWindow(PathToReload, true);
+                    ReloadWindow(treeItemToReload, true);
                 }
             }
         }
@@ -497,12 +497,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                             {
                                 string sMessage = string.Empty;
                                 string sFiles = sbProcessedFiles.ToString();
-                                string saColor = sTag + " Tags Removed";
+                                string sTitle = sTag + " Tags Removed";
                                 switch (cnt)
                                 {
                                     case 0:
                                         sMessage = string.Format("SpecsIntact found and removed no {0} tags.", sTag);
-                                        saColor = "No " + sTag + " Tags Removed";
+                                        sTitle = "No " + sTag + " Tags Removed";
                                         break;
                                     case 1:
                                         sMessage = string.Format("SpecsIntact removed {0} tags from one Section{1}", sTag, (string.IsNullOrEmpty(sFiles) ? "." : ", " + sFiles + "."));
@@ -511,7 +511,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                         sMessage = string.Format("SpecsIntact removed {0} tags from the following {1} Sections:\n{2}", sTag, cnt, sFiles);
                                         break;
                                 }
-                                this.dialogService.ShowMessageBox(this, sMessage, saColor, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                                this.dialogService.ShowMessageBox(this, sMessage, sTitle, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             }
                         }
                     }
@@ -532,13 +532,13 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 try
                 {
-                    TreeItem PathToReload = SelectedTreeItem;
+                    TreeItem treeItemToReload = SelectedTreeItem;
                     StringBuilder sbProcessedFiles = new StringBuilder();
                     List<Section> selSections = GetSelectedOrAllSections(bProject, true, false);
                     List<Section> processedSections = new List<Section>();
                     if (selSections != null)
                     {
-                        bool mustBackupReference = true;
+                        bool bShowUnitBtns = true;
                         string projectLanguage = this.SelectedProject.UOM.ToString();
                         string projectTypeNoSpace = this.SelectedProject.ProjectTypeNoSpace;
                         bool canContinue = PromptToBackupProject(SelectedProject, new[] { "Backup\nOpen Backup/Restore dialog first", string.Format("Remove units of measure for {0} {1}\nWithout first backing it up", projectTypeNoSpace, selectedProject.Name),
@@ -548,7 +548,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         if (canContinue)
                         {
                             ConfirmSelections eConfSelections = this.ConfirmHits("Confirm Selections for Removing Units of Measure", "Are you sure you want to remove the selected units of measure from the Sections listed below?  SpecsIntact will remove either English [ENG] or Metric [MET] units, including the tags, based on your selection below.", ref selSections, null,
-                                true, bProject ? ContextHelpID.RemoveUnitsButton : ContextHelpID.SectionRemoveUnitsButton, true, mustBackupReference, projectLanguage);
+                                true, bProject ? ContextHelpID.RemoveUnitsButton : ContextHelpID.SectionRemoveUnitsButton, true, bShowUnitBtns, projectLanguage);
                             if (eConfSelections != ConfirmSelections.None && selSections.Count > 0)
                             {
                                 UIHelper.SetBusyState();
@@ -570,8 +570,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                                         if (ApplicationSetting.SaveUserName != 0)
                                         {
-                                            string sectionName = FPath + "\\" + s.Name + ".sec";
-                                            wrapper.WriteUserNameForSec(sectionName);
+                                            wrapper.WriteUserNameForSec(FPath + "\\" + s.Name + ".sec");
                                         }
                                     }
                                 }
@@ -580,12 +579,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                     string sMessage = string.Empty;
                                     string sFiles = sbProcessedFiles.ToString();
                                     string sLanguage = eConfSelections == ConfirmSelections.EnglishUnits ? "English" : "Metric";
-                                    string sUnits = sLanguage + " Removed";
+                                    string sTitle = sLanguage + " Removed";
                                     switch (cnt)
                                     {
                                         case 0:
                                             sMessage = string.Format("SpecsIntact found and removed no {0} units of measure.", sLanguage);
-                                            sUnits = "No " + sLanguage + " Units Removed";
+                                            sTitle = "No " + sLanguage + " Units Removed";
                                             break;
                                         case 1:
                                             sMessage = string.Format("SpecsIntact removed {0} units of measure from one Section{1}", sLanguage, (string.IsNullOrEmpty(sFiles) ? "." : ", " + sFiles + "."));
@@ -594,7 +593,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                             sMessage = string.Format("SpecsIntact removed {0} units of measure from the following {1} Sections:\n{2}", sLanguage, cnt, sFiles);
                                             break;
                                     }
-                                    this.dialogService.ShowMessageBox(this, sMessage, sUnits, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                                    this.dialogService.ShowMessageBox(this, sMessage, sTitle, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                 }
 
                                 if (ApplicationSetting.FastNetworkPerformanceJobMasters != 0)
@@ -603,7 +602,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                     ProjectRepository pRepo = new ProjectRepository();
                                     pRepo.AdjustProjectPullTable(FPath, processedSections, true, -1, "");
                                     if (Col11Visibility)
-                                        ReloadWindow(PathToReload, true);
+                                        ReloadWindow(treeItemToReload, true);
                                 }
                             }
                         }
@@ -626,7 +625,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             if (this.SelectedProject != null)
             {
-                TreeItem PathToReload = SelectedTreeItem;
+                TreeItem treeItemToReload = SelectedTreeItem;
                 List<Section> selSections = GetSelectedOrAllSections(bProject, true, false);
                 if (this.ConfirmHits("Confirm Selections for Saving to XML Format", "Are you sure you want to save the Sections listed below in XML format?", ref selSections, null,
                         false, bProject ? ContextHelpID.PROJSAVEXML : ContextHelpID.SISECSAVEXML) == ConfirmSelections.OK && selSections.Count > 0)
@@ -637,7 +636,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     {
                         this.dialogService.ShowMessageBox(this, "SpecsIntact was unable to save the following Sections in XML format:\n" + string.Join("\n", failedSections.Select(s => s.Name)), "Sections Not Saved", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
-                    ReloadWindow(PathToReload, true);
+                    ReloadWindow(treeItemToReload, true);
                 }
             }
         }
@@ -650,12 +649,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             if (this.SelectedProject != null && this.rightSideSelectedSections != null && this.rightSideSelectedSections.Count > 0)
             {
                 UIHelper.SetBusyState();
-                TreeItem PathToReload = SelectedTreeItem;
+                TreeItem treeItemToReload = SelectedTreeItem;
                 if (this.sectionRepository.RenumberSections(this.SelectedProject.SectionsPath, this.SelectedProject.ProcessedFilesPath, this.rightSideSelectedSections) < 0)
                 {
                     this.dialogService.ShowMessageBox(this, "We apologize, but SpecsIntact was unable to renumber the selected Sections.  If this problem recurs, please contact SpecsIntact support.", "Error Renumbering Sections", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
-                ReloadWindow(PathToReload, true);
+                ReloadWindow(treeItemToReload, true);
             }
         }
         #endregion Save to XML and Renumber

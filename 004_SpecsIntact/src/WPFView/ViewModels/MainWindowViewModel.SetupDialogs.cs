@@ -38,11 +38,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                     // If the above primary master isn't in the list of masters below 
                     //  then the user should update the primary master choice.
-                    var bPrimaryFound = this.ListofJobsAndMasters.FirstOrDefaultFromMany(
+                    var primaryMasterItem = this.ListofJobsAndMasters.FirstOrDefaultFromMany(
                         y => y.Children,
                         x => x.Name == selectedJob.PrimaryMaster && x.BaseType == "Master");
 
-                    if (bPrimaryFound == null)
+                    if (primaryMasterItem == null)
                     {
                         string strMessage = "The primary master for this job is set to \"" +
                             selectedJob.PrimaryMaster +
@@ -85,10 +85,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         this.LoadTreeItem(Path);
                     }
 
-                    bool bAddSections = result.BtnClicked == "Job";
+                    bool bIsNewJob = result.BtnClicked == "Job";
 
                     ReadPrintSwitchesSaveDefaults(this.SelectedTreeItem);
-                    this.LoadAddSectionsWindow("Add Section", bAddSections);
+                    this.LoadAddSectionsWindow("Add Section", bIsNewJob);
                 }
                 else
                 {
@@ -136,13 +136,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 var JobOrMasterHdrRecord =
                     savedTreeitem.ProjectType == "Job" ? jobRepository.FillJobHeaderInfo(ref myJob) : new JOB_HDR_RECORD();
 
-                VIEWPREFS forSettingDefaults = new SgmlLibWrapper().ReadPrintSettings(savedTreeitem.Name,
+                return new SgmlLibWrapper().ReadPrintSettings(savedTreeitem.Name,
                     savedTreeitem.Path, JobOrMasterHdrRecord,
                     savedTreeitem.ProjectType == "Job" ? ProjectType.Job : ProjectType.Master,
                     savedTreeitem.ProjectType == "Job" ? SgmlLibWrapper.GetDftProjName() :
                     SgmlLibWrapper.GetDftMstrName());
-
-            return forSettingDefaults;
         }
 
         public void LoadResetSettings()
@@ -436,26 +434,26 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     if (t.Children.Count >= 0)
                     {
                         //  determine if this project is in list of searches
-                        TreeItem t1 = t.Children.FirstOrDefault(x => x.Path.ToLower() == sPath);
+                        TreeItem projectItem = t.Children.FirstOrDefault(x => x.Path.ToLower() == sPath);
 
-                        if (t1 != null)
+                        if (projectItem != null)
                         {
-                            t.Children.Remove(t1);
+                            t.Children.Remove(projectItem);
 
                             if (bRemoveOnly)
                             {
-                                TreeItem t2 = t.Children.FirstOrDefault(x => x.ItemLevel == 0 && x.Name == "Result Files");
+                                TreeItem resultFilesItem = t.Children.FirstOrDefault(x => x.ItemLevel == 0 && x.Name == "Result Files");
 
-                                if (t2 != null)
+                                if (resultFilesItem != null)
                                 {
-                                    t.Children.Remove(t2);
+                                    t.Children.Remove(resultFilesItem);
                                 }
 
                                 t.Children = (t.Children.OrderBy(x => x.Name)).ToList();
 
-                                if (t2 != null)
+                                if (resultFilesItem != null)
                                 {
-                                    t.Children.Add(t2);
+                                    t.Children.Add(resultFilesItem);
                                     t.Children = new List<TreeItem>(t.Children);
                                 }
                             }
@@ -653,23 +651,22 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 if (bDoIt == true)
                 {
-                    string desktopLoc = Environment.GetFolderPath(
-                        Environment.SpecialFolder.DesktopDirectory).ToString();
+                    string desktopLoc = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
 
                     string strSIExplorerPath = desktopLoc + "\\SpecsIntact.lnk";
                     string strSIEditorPath = desktopLoc + "\\SIEditor.lnk";
 
-                    bool bShortcutsExist = File.Exists(strSIExplorerPath);
+                    bool bExplorerExists = File.Exists(strSIExplorerPath);
                     bool bEditorExists = File.Exists(strSIEditorPath);
 
-                    if ((bShortcutsExist) || (bEditorExists))
+                    if ((bExplorerExists) || (bEditorExists))
                     {
                         string message = null;
                         string strOverwrite =
                             " but might be for an older SpecsIntact version. If you plan to use only a single SpecsIntact version, we recommend overwriting the existing shortcuts.\n\n";
                         string caption = null;
 
-                        if ((bShortcutsExist) && (bEditorExists))
+                        if ((bExplorerExists) && (bEditorExists))
                         {
                             message = "Shortcuts for the SpecsIntact Explorer and Editor already exist" +
                                 " on your desktop," + strOverwrite + "Do you want to overwrite them?";
@@ -677,7 +674,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         }
                         else
                         {
-                            message = "The shortcut for the SpecsIntact " + (bShortcutsExist ? "Explorer" : "Editor") +
+                            message = "The shortcut for the SpecsIntact " + (bExplorerExists ? "Explorer" : "Editor") +
                                 " already exists on your desktop," + strOverwrite + "Do you want to" +
                                 " overwrite it?";
                             caption = "Overwrite Existing Shortcut?";

@@ -36,7 +36,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
             if (firstDirectory == null)
             {
-                if (!Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString().ToLower().Contains("onedrive"))
+                if (!Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToLower().Contains("onedrive"))
                 {
                     //there is no default WD selected.. ask the user to configure one.
                     var options = new TaskDialogInterop.TaskDialogOptions
@@ -115,10 +115,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             List<WorkingDirectory> toDeleteWDs = new List<WorkingDirectory>();
             foreach (string wdPath in alldupWDs)
             {
-                List<WorkingDirectory> theser = (from p in allWorkingDirectories
+                List<WorkingDirectory> samePathWDs = (from p in allWorkingDirectories
                                                  where p.Path == wdPath
                                                  select p).ToList();
-                List<WorkingDirectory> dup_List = theser.OrderBy(p => p.Name).ToList();
+                List<WorkingDirectory> dup_List = samePathWDs.OrderBy(p => p.Name).ToList();
                 toDeleteWDs.AddRange(dup_List.Skip(1));
             }
 
@@ -371,10 +371,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             WindowParameterPasser passer = new WindowParameterPasser();
             SelectColumnViewModel tcv = new SelectColumnViewModel();
 
-            var dude = SelectedTreeItem;
+            var treeItem = SelectedTreeItem;
             if (SelectedTreeItem != null)
             {
-                passer.JoborMaster = dude.BaseType;
+                passer.JoborMaster = treeItem.BaseType;
                 passer.SelectedTreeItem = SelectedTreeItem;
             }
 
@@ -398,10 +398,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private void CopyFilesToFolders(StartupFolderType appDataFolderType, bool isNewSoftware)
         {
             RegistryFunctions registryFunctions = new RegistryFunctions();
-            string projPath = string.Empty;
+            string sourcePath = string.Empty;
             string savePath = string.Empty;
             List<string> excludedFiles = new List<string>();
-            bool projPathExists = true;
+            bool sourcePathExists = true;
             bool savePathExists = true;
 
             try
@@ -410,35 +410,35 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 {
                     case StartupFolderType.PDF:
                         //Where we're pulling the files from...
-                        projPath = Path.Combine(applicationPath, @"PDF");
-                        projPathExists = Directory.Exists(projPath);
+                        sourcePath = Path.Combine(applicationPath, @"PDF");
+                        sourcePathExists = Directory.Exists(sourcePath);
                         //Where we're saving them to...
                         savePath = startupRepository.GetAppDataPath("PDF Work Path");
                         savePathExists = Directory.Exists(savePath);
 
                         break;
                     case StartupFolderType.IniFile:
-                        projPath = Path.Combine(applicationPath, @"IniFiles");
-                        projPathExists = Directory.Exists(projPath);
+                        sourcePath = Path.Combine(applicationPath, @"IniFiles");
+                        sourcePathExists = Directory.Exists(sourcePath);
                         savePath = startupRepository.GetAppDataPath("Ini Files Path");
                         savePathExists = Directory.Exists(savePath);
                         break;
                     case StartupFolderType.UMRL:
-                        projPath = Path.Combine(applicationPath, @"UMRL");
-                        projPathExists = Directory.Exists(projPath);
+                        sourcePath = Path.Combine(applicationPath, @"UMRL");
+                        sourcePathExists = Directory.Exists(sourcePath);
                         savePath = startupRepository.GetAppDataPath("UMRL Path").ToLower().Replace(@"umrl.ref", string.Empty);
                         savePathExists = Directory.Exists(savePath);
                         if (isNewSoftware)
                         {
-                            if (Extensions.FileDateComparison(Path.Combine(projPath, "umrl.ref"), Path.Combine(savePath, "umrl.ref")) > 0)
+                            if (Extensions.FileDateComparison(Path.Combine(sourcePath, "umrl.ref"), Path.Combine(savePath, "umrl.ref")) > 0)
                             {
                                 isNewSoftware = false;
                             }
                         }
                         break;
                     case StartupFolderType.Supp:
-                        projPath = Path.Combine(applicationPath, @"Templates");
-                        projPathExists = Directory.Exists(projPath);
+                        sourcePath = Path.Combine(applicationPath, @"Templates");
+                        sourcePathExists = Directory.Exists(sourcePath);
 
                         excludedFiles.Add("Supp.tpl");
 
@@ -458,18 +458,18 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 if (!savePathExists || isNewSoftware)
                 {
-                    if (projPathExists && !string.IsNullOrEmpty(projPath) && !string.IsNullOrEmpty(savePath))
+                    if (sourcePathExists && !string.IsNullOrEmpty(sourcePath) && !string.IsNullOrEmpty(savePath))
                     {
                         if (!savePathExists)
                         {
                             Directory.CreateDirectory(savePath);
                         }
                         
-                        foreach (string fileName in Directory.GetFiles(projPath))
+                        foreach (string fileName in Directory.GetFiles(sourcePath))
                         {
                             if (!excludedFiles.Any(s => s.Equals(Path.GetFileName(fileName), StringComparison.OrdinalIgnoreCase)))
                             {
-                                File.Copy(fileName, fileName.Replace(projPath, savePath), true);
+                                File.Copy(fileName, fileName.Replace(sourcePath, savePath), true);
                             }
                         }
                     }
@@ -491,7 +491,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 string caption = @"Are you sure you want to delete the Sections listed below?";
                 string title = "Confirm Selections to Delete";
-                bool sectionDeleteError = true;
+                bool bAllDeleted = true;
 
                 if (this.SelectedSection.Type == SectionTypes.ProjectSection)
                 {
@@ -525,7 +525,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                             if (lst.Item2.Count > 0)
                             {
-                                sectionDeleteError = false;
+                                bAllDeleted = false;
                             }
 
                             foreach (string secName in lst.Item1)
@@ -551,7 +551,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                             }
                             ReloadWindow(seeecteditem, true);
 
-                            if (ApplicationSetting.ConfirmFileOps || !sectionDeleteError)
+                            if (ApplicationSetting.ConfirmFileOps || !bAllDeleted)
                             {
                                 int iSectionsDeleted = sections.Count - lst.Item2.Count;
                                 caption = $@"Deleted {iSectionsDeleted} Section{(iSectionsDeleted == 1 ? string.Empty : "s")}.";

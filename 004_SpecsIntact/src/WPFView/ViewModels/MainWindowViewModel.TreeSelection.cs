@@ -39,7 +39,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         {
                             if (MemoryCache.Default.Get("cachedJobMaster") != SelectedTreeItem)
                             {
-                                if (NativeMethods.GetDriveTypeFromPath(SelectedTreeItem.SectionsPath) == 4 && File.Exists(SelectedTreeItem.SectionsPath + "\\pull.tbl"))
+                                if (NativeMethods.GetDriveTypeFromPath(SelectedTreeItem.SectionsPath) == SI_GLOBALS.DRIVE_REMOTE && File.Exists(SelectedTreeItem.SectionsPath + "\\pull.tbl"))
                                 {
                                     GenPullTableBackground(SelectedTreeItem.BaseType, SelectedTreeItem.Name, SelectedTreeItem.SectionsPath, true);
                                 }
@@ -296,9 +296,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             if (SelectedTreeItem.ItemLevel > 0)
             {
-                TreeItem recentTreeitem = SelectedTreeItem.LevelOneAncestorOrSelf;
+                TreeItem projectTreeItem = SelectedTreeItem.LevelOneAncestorOrSelf;
 
-                if (recentTreeitem.HasFoundFilesFolder)
+                if (projectTreeItem.HasFoundFilesFolder)
                 {
                     ObservableCollection<Section> sections = null;
                     List<Section> oSections = null;
@@ -310,13 +310,13 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
                     else
                     {
-                        if (recentTreeitem.BaseType == "Master")
+                        if (projectTreeItem.BaseType == "Master")
                         {
-                            oSections = sectionRepository.GetMasterByPath(recentTreeitem.Path, ApplicationSetting.IconColors, recentTreeitem.Name, reloadSectionsRequested, null, Col11Visibility ? 1 : 0);
+                            oSections = sectionRepository.GetMasterByPath(projectTreeItem.Path, ApplicationSetting.IconColors, projectTreeItem.Name, reloadSectionsRequested, null, Col11Visibility ? 1 : 0);
                         }
                         else
                         {
-                            oSections = sectionRepository.GetJobByPath(recentTreeitem.Path, ApplicationSetting.IconColors, recentTreeitem.Name, false, reloadSectionsRequested, null, Col11Visibility ? 1 : 0);
+                            oSections = sectionRepository.GetJobByPath(projectTreeItem.Path, ApplicationSetting.IconColors, projectTreeItem.Name, false, reloadSectionsRequested, null, Col11Visibility ? 1 : 0);
                         }
 
                         if (oSections != null)
@@ -327,9 +327,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                     if (sections != null && sections.Count > 0)
                     {
-                        if (recentTreeitem.Children.FirstOrDefault(x => x.Name == "Result Files") != null)
+                        if (projectTreeItem.Children.FirstOrDefault(x => x.Name == "Result Files") != null)
                         {
-                            ObservableCollection<Section> results = GetFoundSections(recentTreeitem.Path);
+                            ObservableCollection<Section> results = GetFoundSections(projectTreeItem.Path);
 
                             Section newSection = null;
 
@@ -341,11 +341,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                                     if (newSection != null)
                                     {
-                                        var iCount = results[i].FoundCount;
-                                        var bOtherSections = results[i].IsFound;
+                                        var iFoundCount = results[i].FoundCount;
+                                        var bIsFound = results[i].IsFound;
                                         results[i] = newSection;
-                                        results[i].FoundCount = iCount;
-                                        results[i].IsFound = bOtherSections;
+                                        results[i].FoundCount = iFoundCount;
+                                        results[i].IsFound = bIsFound;
                                     }
                                 }
                             }
@@ -559,21 +559,21 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
             List<Master> offLineMasters = masterRepository.GetAllOffLine();
             List<Master> onLineMasters = masterRepository.GetAll();
-            List<Master> allMasters = masterRepository.GetAllOffLine();
-            Master newMaster = new Master();
-            newMaster.Name = string.Empty;
+            List<Master> newOffLineMasters = masterRepository.GetAllOffLine();
+            Master defaultMaster = new Master();
+            defaultMaster.Name = string.Empty;
 
             if (!onLineMasters.Any((Master y) => y.IsDefaultMaster))
             {
-                newMaster = onLineMasters.FirstOrDefault();
-                if (newMaster != null)
+                defaultMaster = onLineMasters.FirstOrDefault();
+                if (defaultMaster != null)
                 {
-                    newMaster.IsDefaultMaster = true;
-                    masterRepository.SetDefault(newMaster.Name);
+                    defaultMaster.IsDefaultMaster = true;
+                    masterRepository.SetDefault(defaultMaster.Name);
                 }
             }
 
-            CheckForMissingMasters(offLineMasters, allMasters, newMaster == null ? string.Empty : newMaster.Name);
+            CheckForMissingMasters(offLineMasters, newOffLineMasters, defaultMaster == null ? string.Empty : defaultMaster.Name);
             LoadTreeItems();
             TreeItem foundTreeItem = SelectedTreeItem;
 

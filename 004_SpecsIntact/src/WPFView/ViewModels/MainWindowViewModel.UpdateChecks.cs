@@ -420,15 +420,15 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         #endregion // get ufgs url
 
         // used by switch master, workdir
-        void CheckForMissingMasters(List<Master> listOfOffLineMasters1, List<Master> listOfOffLineMasters2, string newDefaultMaster)
+        void CheckForMissingMasters(List<Master> offLineMastersBefore, List<Master> offLineMastersAfter, string newDefaultMaster)
         {
             // Check for missing or restored Masters, also include a notification of a new Default Master and if the current default master 
             // was found on disk and restored.
 
             // Masters only in the second list are missing, Masters only in the first list have been restored
-            var listOfMissingMasters = listOfOffLineMasters2.Where(m1 => !listOfOffLineMasters1.Any(m2 => m2.Name == m1.Name)).ToList();
+            var listOfMissingMasters = offLineMastersAfter.Where(m1 => !offLineMastersBefore.Any(m2 => m2.Name == m1.Name)).ToList();
 
-            var listOfRestoredMasters = listOfOffLineMasters1.Where(m1 => !listOfOffLineMasters2.Any(m2 => m2.Name == m1.Name)).ToList();
+            var listOfRestoredMasters = offLineMastersBefore.Where(m1 => !offLineMastersAfter.Any(m2 => m2.Name == m1.Name)).ToList();
 
             Master defaultMasterMissing = listOfMissingMasters.FirstOrDefault(y => y.Name == "Default Master");
             if (defaultMasterMissing != null)
@@ -578,11 +578,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         bool IsWellFormedHttpsURL(string sCheck)
         {
-            bool bWellFormedURL = false;
             Uri uriResult;
-            bWellFormedURL = Uri.TryCreate(sCheck, UriKind.Absolute, out uriResult)
+            return Uri.TryCreate(sCheck, UriKind.Absolute, out uriResult)
                 && uriResult.Scheme == Uri.UriSchemeHttps;
-            return bWellFormedURL;
         }
 
         string ReadWriteAlternateURLValue(ref SgmlLibWrapper sgmlDll, string sCheck, string sDefault, bool bCheckWellFormed = true)

@@ -288,7 +288,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels {
 			}
 			bWaitingAsynchForUFGSDownload = false;
 		}
-		private async void GenPullTableBackground(string sName, string sType, string sPath, bool bAddTitles = true) {
+		private async void GenPullTableBackground(string sType, string sName, string sPath, bool bAddTitles = true) {
 			if (!string.IsNullOrEmpty(sPath)) {
 				string sPathTemp = sPath + "\\pulltbl.tmp";
 				string sPathPullAdjustOut = sPath + "\\pulltbl.out";
@@ -455,7 +455,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels {
 			runningVersion = assy.GetName().Version;
 			string assyName = assy.GetName().Name + ".exe";
 
-			applicationPath = assy.Location.Replace(assyName.ToString(), string.Empty);
+			applicationPath = assy.Location.Replace(assyName, string.Empty);
 			applicationExeFullPath = Path.Combine(applicationPath, assyName);
 			helpRepository.SetHelpPath(applicationPath);
 
@@ -481,7 +481,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels {
 				// we have a new release,  save home directory path to registry
 				try {
 					RegistryFunctions regFunc = new RegistryFunctions();
-					string installationLoc = Path.GetDirectoryName(assy.Location.ToString());
+					string installationLoc = Path.GetDirectoryName(assy.Location);
 					regFunc.WriteOurRegistryString("FrontEnd", "Settings", "AppPath", installationLoc);
 				}
 				catch (Exception ex) {
