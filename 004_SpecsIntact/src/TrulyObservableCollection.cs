@@ -10,7 +10,7 @@ public sealed class TrulyObservableCollection<T> : ObservableCollection<T>
     public TrulyObservableCollection()
         : base()
     {
-        CollectionChanged += FullObservableCollectionCollectionChanged;
+        CollectionChanged += TrulyObservableCollection_CollectionChanged;
     }
 
     public TrulyObservableCollection(IEnumerable<T> pItems)
@@ -19,7 +19,7 @@ public sealed class TrulyObservableCollection<T> : ObservableCollection<T>
         foreach (var item in pItems) { this.Add(item); }
     }
 
-    private void FullObservableCollectionCollectionChanged(object sender,
+    private void TrulyObservableCollection_CollectionChanged(object sender,
         NotifyCollectionChangedEventArgs e)
     {
         if (e.NewItems != null)

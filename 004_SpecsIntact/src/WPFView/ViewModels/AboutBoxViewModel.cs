@@ -246,7 +246,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 {
                     if (tdResult.VerificationChecked.HasValue)
                     {
-                        applicationSettingRepository.SaveSingleSetting("SHOWDISCLAIMER", (int)(tdResult.VerificationChecked.Value ? 1 : 0));
+                        applicationSettingRepository.SaveSingleSetting("SHOWDISCLAIMER", tdResult.VerificationChecked.Value ? 1 : 0);
                     }
                 }
             );
@@ -377,7 +377,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
             // Pull SIVersion from the web and compare to SIExplorer version
             Version websiteVersion = startupRepository.GetSoftwareVersionWebsite(Path.Combine(defaultWorkingDirectory.Path, @"Downloads"));
-            TaskDialogInterop.TaskDialogOptions oldSIVersionOptions = new TaskDialogInterop.TaskDialogOptions()
+            TaskDialogInterop.TaskDialogOptions siVersionOptions = new TaskDialogInterop.TaskDialogOptions()
             {
                 MainIcon = TaskDialogInterop.VistaTaskDialogIcon.Information,
                 Title = "Current SpecsIntact Version",
@@ -390,7 +390,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             if (diffVersionComparison != 0)
             {
                 // change the button text to reflect the current options available
-                oldSIVersionOptions.CommandButtons = new string[]
+                siVersionOptions.CommandButtons = new string[]
                     {
                         "Open SpecsIntact Website\nTo download the current version.",
                         "Ignore\nWithout downloading current version.",
@@ -398,21 +398,21 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 if (diffVersionComparison < 0)       // older version
                 {
-                    oldSIVersionOptions.DefaultButtonIndex = 0;  // download is the default
+                    siVersionOptions.DefaultButtonIndex = 0;  // download is the default
                     // Send a message stating that they are out of date and should take defaults.
-                    oldSIVersionOptions.MainInstruction = "You have an older version of SpecsIntact";
-                    oldSIVersionOptions.Content = String.Format("Your SI version {0} is older than the current version {1}.", this.runningVersion, websiteVersion);
+                    siVersionOptions.MainInstruction = "You have an older version of SpecsIntact";
+                    siVersionOptions.Content = String.Format("Your SI version {0} is older than the current version {1}.", this.runningVersion, websiteVersion);
                 }
                 else       // newer than website
                 {
-                    oldSIVersionOptions.DefaultButtonIndex = 1;  // ignore is the default
+                    siVersionOptions.DefaultButtonIndex = 1;  // ignore is the default
                     // Send a message stating that they are running a newer version and that their version may or may not be compatible with the file as it may not have been 
                     // tested with the current working directory.                    
-                    oldSIVersionOptions.MainInstruction = "You have a newer version of SpecsIntact";
-                    oldSIVersionOptions.Content = String.Format("Your SI version {0} is newer than the current version {1}.", this.runningVersion, websiteVersion);
+                    siVersionOptions.MainInstruction = "You have a newer version of SpecsIntact";
+                    siVersionOptions.Content = String.Format("Your SI version {0} is newer than the current version {1}.", this.runningVersion, websiteVersion);
                 }
 
-                this.dialogService.ShowTaskDialog(this, oldSIVersionOptions,
+                this.dialogService.ShowTaskDialog(this, siVersionOptions,
                     (tdResult) =>
                     {
                         if (tdResult.CommandButtonResult.HasValue)
@@ -429,17 +429,17 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 if (websiteVersion != null)
                 {
-                    oldSIVersionOptions.MainInstruction = "Your SI Version is current";
+                    siVersionOptions.MainInstruction = "Your SI Version is current";
                 }
                 else
                 {
-                    oldSIVersionOptions.MainInstruction = "Could not contact the SpecsIntact Website.  Please check your internet connection and try again";
-                    oldSIVersionOptions.Content = "Either your internet connection is down or the SpecsIntact website is down.  Please try again later.";
-                    oldSIVersionOptions.MainIcon = TaskDialogInterop.VistaTaskDialogIcon.Warning;
+                    siVersionOptions.MainInstruction = "Could not contact the SpecsIntact Website.  Please check your internet connection and try again";
+                    siVersionOptions.Content = "Either your internet connection is down or the SpecsIntact website is down.  Please try again later.";
+                    siVersionOptions.MainIcon = TaskDialogInterop.VistaTaskDialogIcon.Warning;
                 }
 
-                oldSIVersionOptions.CommonButtons = TaskDialogInterop.TaskDialogCommonButtons.Close;
-                this.dialogService.ShowTaskDialog(this, oldSIVersionOptions);
+                siVersionOptions.CommonButtons = TaskDialogInterop.TaskDialogCommonButtons.Close;
+                this.dialogService.ShowTaskDialog(this, siVersionOptions);
             }
         }
 
@@ -459,7 +459,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             this.SIVersion = this.runningVersion.ToString();
 
             string exeName = siAssembly.GetName().Name + ".exe";
-            string path = siAssembly.Location.Replace(exeName.ToString(), string.Empty);
+            string path = siAssembly.Location.Replace(exeName, string.Empty);
             this.InstallLocation = path;
 
             this.installMethod = string.Empty;

@@ -978,18 +978,18 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 					MessageBoxImage icon = MessageBoxImage.Question;
 					if (MsgBox(msg, caption, buttons, icon) == MessageBoxResult.Yes) { bClose = true; }
 				}
-				bool splashScreenDisplayed = false;
+				bool sectionsStoredForTailoring = false;
 
 				if (bClose)
 				{
 					if (this.IsNewJob && parentWindowInfo.ApplicationSettings.TailorSections == 1 && Sections.Count() > 0)
 					{
-						splashScreenDisplayed = true;
+						sectionsStoredForTailoring = true;
 						StoreTheNewSectionsForTailorDialog(null);
 						this.DisplayConfirmation(null);
 					}
 
-					OnRequestClose(splashScreenDisplayed);
+					OnRequestClose(sectionsStoredForTailoring);
 				}
 			}
 		}
@@ -1382,7 +1382,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 		{
 			List<TreeItem> returnSections = new List<TreeItem>();
 			bool bDoIt;
-			SgmlLibWrapper ftrTopMost = null;
+			SgmlLibWrapper sgmlLib = null;
 			string projName = this.SelectedJob != null ? this.SelectedJob.Name : this.SelectedMaster.Name;
 			string projType = "Job";
 			string projSectionsPath = this.SelectedJob != null ? this.SelectedJob.SectionsPath : this.SelectedMaster.SectionsPath;
@@ -1392,8 +1392,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 			}
 			try
 			{
-				SgmlLibWrapper csiObj = new SgmlLibWrapper();
-				ftrTopMost = csiObj;
+				sgmlLib = new SgmlLibWrapper();
 			}
 			catch (Exception fe)
 			{
@@ -1403,14 +1402,14 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 															  MessageBoxButton.OK,
 															  MessageBoxImage.Hand);
 				ErrorLog.LogException(fe);
-				ftrTopMost = null;
+				sgmlLib = null;
 			}
-			if (ftrTopMost != null)
+			if (sgmlLib != null)
 			{
 				foreach (TreeItem tItem in possibleSections)
 				{
 					bDoIt = true;
-					var result = this.sectionRepository.CheckSecMasterFormatforProj(ftrTopMost, tItem.Name.Trim(), projName, projType, projSectionsPath, this.contentsOfMasterFormat);
+					var result = this.sectionRepository.CheckSecMasterFormatforProj(sgmlLib, tItem.Name.Trim(), projName, projType, projSectionsPath, this.contentsOfMasterFormat);
 					if (!result.Item1)
 					{
 						MessageBoxResult rslt = dialogService.ShowMessageBox(this, result.Item3, result.Item2, result.Item4, result.Item5);

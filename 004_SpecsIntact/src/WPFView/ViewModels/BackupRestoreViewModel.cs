@@ -568,7 +568,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             this.OnRequestClose(false);
         }
 
-        private void DelegateMethod()
+        private void ExecuteOKForUFGSDownload()
         {
             if (this.IsUFGSdownload && this.OKCommand.CanExecute(null))
             {
@@ -591,7 +591,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 if (this.IsUFGSdownload)
                 {
                     Dispatcher dispatcher = Dispatcher.CurrentDispatcher; // This should be the UI dispatcher.
-                    NoArgDelegate del = this.DelegateMethod;
+                    NoArgDelegate del = this.ExecuteOKForUFGSDownload;
                     if (del != null)
                     {
                         this.ButtonsAreEnabled = false;

@@ -220,8 +220,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             List<WorkingDirectory> lstWkdir = new WorkingDirectoryRepository().GetAll().Where(y => y.IsActive).ToList();
             foreach (WorkingDirectory wd in lstWkdir)
             {
-                List<Template> tmpLstTplts = this.templateRepository.GetSIDocuments(wd.Path, true);
-                lstTplts.AddRange(tmpLstTplts);
+                lstTplts.AddRange(this.templateRepository.GetSIDocuments(wd.Path, true));
             }
 
             this.TemplateList = new ObservableCollection<Template>(lstTplts);

@@ -356,8 +356,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         private void DispatcherTimerTick(object sender, EventArgs e)
         {
-            TimeSpan elapsed = stopWatch.Elapsed;
-            TimeElapsed = elapsed.ToString("mm\\:ss\\.ff");
+            TimeElapsed = stopWatch.Elapsed.ToString("mm\\:ss\\.ff");
             OnPropertyChanged("TimeElapsed");
         }
 

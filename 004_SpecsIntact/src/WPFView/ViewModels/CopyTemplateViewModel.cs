@@ -383,7 +383,6 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         public void ParameterInfo(WindowParameterPasser p)
         {
-            parentWindowInfo = new WindowParameterPasser();
             parentWindowInfo = p;
 
             if (string.IsNullOrEmpty(WinTitle))
@@ -510,10 +509,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         private bool CopyFile()
         {
-            bool bPotentialFilesOK = false;
+            bool bCopied = false;
             if (parentWindowInfo != null)
             {
-                bPotentialFilesOK = true;
+                bCopied = true;
                 string sourceTemplateName = parentWindowInfo.JoborMasterName;
                 string sourceTemplatePath = parentWindowInfo.JoborMasterPath;
 
@@ -521,7 +520,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 string dstFile = string.Empty;
                 if (this.isMasterBtnChecked)
                 {
-                    dstDir = ((Project)SelectedMaster).Path;
+                    dstDir = SelectedMaster.Path;
                     dstFile = this.TemplateName;
                 }
                 else
@@ -540,12 +539,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 string templateDstPath = Path.Combine(dstDir, dstFile);
 
-                bPotentialFilesOK = CheckFiles(sourceTemplateName, sourceTemplatePath, templateDstPath);
-                if (bPotentialFilesOK)
+                bCopied = CheckFiles(sourceTemplateName, sourceTemplatePath, templateDstPath);
+                if (bCopied)
                 {
                     TemplateRepository tr = new TemplateRepository();
-                    bPotentialFilesOK = tr.CopyTemplate(sourceTemplatePath, templateDstPath);
-                    if (bPotentialFilesOK)
+                    bCopied = tr.CopyTemplate(sourceTemplatePath, templateDstPath);
+                    if (bCopied)
                     {
                         if (parentWindowInfo.ApplicationSettings != null && parentWindowInfo.ApplicationSettings.ConfirmFileOps)
                         {
@@ -557,20 +556,20 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     else
                     {
                         string msg = string.Format("SpecsIntact could not copy template from:\n{0}\nto:\n{1}.\n\nPlease make sure that you have write access to both folders.", sourceTemplatePath, templateDstPath);
-                        bPotentialFilesOK = false;
+                        bCopied = false;
                     }
                 }
             }
 
-            return bPotentialFilesOK;
+            return bCopied;
 
         }
 
         private bool CheckFiles(string sourceName, string sourcePath, string destPath)
         {
             bool bretVal = true;
-            FileInfo fi1 = new FileInfo(sourcePath);
-            if (!fi1.Exists)
+            FileInfo sourceFileInfo = new FileInfo(sourcePath);
+            if (!sourceFileInfo.Exists)
             {
                 //alert user
                 bretVal = false;
@@ -580,8 +579,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             }
 
             //alert if Destination File already exists
-            FileInfo fi = new FileInfo(destPath);
-            if (fi.Exists)
+            FileInfo destFileInfo = new FileInfo(destPath);
+            if (destFileInfo.Exists)
             {
                 bretVal = false;
                 string strmsg = "A template named ";

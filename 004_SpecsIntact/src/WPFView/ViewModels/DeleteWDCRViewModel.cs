@@ -123,8 +123,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             List<WorkingDirectory> wds = new WorkingDirectoryRepository().GetActive();
             DirectoryList = new ObservableCollection<WorkingDirectory>(wds);
-            WorkingDirectory dd = wds.FirstOrDefault(y => y.IsDefaultDirectory == true);
-            this.SelectedDirectory = dd;
+            this.SelectedDirectory = wds.FirstOrDefault(y => y.IsDefaultDirectory == true);
         }
 
         public void ShowHelp()

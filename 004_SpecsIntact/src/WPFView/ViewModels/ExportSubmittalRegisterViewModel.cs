@@ -648,11 +648,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private bool ValidateData(out List<Msg> listMsgs)
         {
             listMsgs = new List<Msg>();
-            string fileName = string.Empty;
-            fileName = CheckFileName(SubmittalData);
-            if (!string.IsNullOrEmpty(fileName))
+            string fileNameError = string.Empty;
+            fileNameError = CheckFileName(SubmittalData);
+            if (!string.IsNullOrEmpty(fileNameError))
             {
-                listMsgs.Add(new Msg(fileName, MsgCategory.Error));
+                listMsgs.Add(new Msg(fileNameError, MsgCategory.Error));
             }
 
             if (IsEveryNumRow && RowNumber < 1)
@@ -892,9 +892,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         /// </summary>
         private void CheckFileExistence()
         {
-            string missingMessage = string.Empty;
+            string existingFilesMessage = string.Empty;
             overwrite = MessageBoxResult.OK;
-            int fileWillExist = 0;
+            int existingFileCount = 0;
             string txtFile = FolderPath + SubmittalData + ".txt";
             string htmlFile = FolderPath + SubmittalData + ".htm";
             string excelFile = FolderPath + SubmittalData + ".xlsx";
@@ -902,8 +902,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 if (File.Exists(txtFile))
                 {
-                    missingMessage = missingMessage + SubmittalData + ".txt already exists.\n";
-                    fileWillExist++;
+                    existingFilesMessage = existingFilesMessage + SubmittalData + ".txt already exists.\n";
+                    existingFileCount++;
                 }
             }
 
@@ -911,8 +911,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 if (File.Exists(htmlFile))
                 {
-                    missingMessage = missingMessage + SubmittalData + ".htm already exists.\n";
-                    fileWillExist++;
+                    existingFilesMessage = existingFilesMessage + SubmittalData + ".htm already exists.\n";
+                    existingFileCount++;
                 }
             }
 
@@ -920,15 +920,15 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 if (File.Exists(excelFile))
                 {
-                    missingMessage = missingMessage + SubmittalData + ".xlsx already exists.\n";
-                    fileWillExist++;
+                    existingFilesMessage = existingFilesMessage + SubmittalData + ".xlsx already exists.\n";
+                    existingFileCount++;
                 }
             }
 
-            if (!string.IsNullOrEmpty(missingMessage))
+            if (!string.IsNullOrEmpty(existingFilesMessage))
             {
-                missingMessage += string.Format("\nPress OK to continue and overwrite {0} or Cancel to change the file name.", fileWillExist == 1 ? "this file" : "these files");
-                string msg = missingMessage;
+                existingFilesMessage += string.Format("\nPress OK to continue and overwrite {0} or Cancel to change the file name.", existingFileCount == 1 ? "this file" : "these files");
+                string msg = existingFilesMessage;
                 string caption = "SpecsIntact";
                 MessageBoxButton msgButtons = MessageBoxButton.OKCancel;
                 MessageBoxImage msgIcon = MessageBoxImage.Question;
@@ -1013,11 +1013,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 }
             }
 
-            string msg = fileMessage;
             string caption = "SpecsIntact";
             MessageBoxButton msgButtons = MessageBoxButton.OK;
             MessageBoxImage msgIcon = MessageBoxImage.Asterisk;
-            MsgBox(msg, caption, msgButtons, msgIcon);
+            MsgBox(fileMessage, caption, msgButtons, msgIcon);
         }
 
         /// <summary>
@@ -1053,24 +1052,24 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private void SaveSettings()
         {
             var xmlRepo = new ApplicationSettingRepository();
-            ExportTailorSubmittalSettings repo = new ExportTailorSubmittalSettings();
+            ExportTailorSubmittalSettings exportSettings = new ExportTailorSubmittalSettings();
            
-            repo.ColorEveryOtherRowForExcel = IsEveryNumRow;
-            repo.ColorEveryOtherRowForWeb = IsEveryNumRow;
-            repo.ColorRowsbySectionNumberForExcel = IsBySectionNumber;
-            repo.ColorRowsbySectionNumberForWeb = IsBySectionNumber;
-            repo.CreateCommaDelimitedFile = CommaDelimitedFileChecked ? 1 : 0;
-            repo.CreateExcelFile = CreateSpreadsheetFileChecked ? 1 : 0;
-            repo.CreateWebFile = CreateWebFileChecked ? 1 : 0;
-            repo.DoNotColorRowsForExcel = !UseColorChecked;
-            repo.DoNotColorRowsForWeb = !UseColorChecked;
-            repo.InsertBoldLinesBetweenSections = BoldLines;
-            repo.NumberOfrowsPerColorForExcel = RowNumber;
-            repo.NumberOfrowsPerColorForWeb = RowNumber;
-            repo.OutputFileNameWithoutExtension = SubmittalData;
-            repo.UseColorForExcel = UseColorChecked;
-            repo.UseColorForWeb = UseColorChecked;
-            xmlRepo.SaveExportSettings(repo, "Software\\SpecsIntact\\FrontEnd\\Export Submittal Register");
+            exportSettings.ColorEveryOtherRowForExcel = IsEveryNumRow;
+            exportSettings.ColorEveryOtherRowForWeb = IsEveryNumRow;
+            exportSettings.ColorRowsbySectionNumberForExcel = IsBySectionNumber;
+            exportSettings.ColorRowsbySectionNumberForWeb = IsBySectionNumber;
+            exportSettings.CreateCommaDelimitedFile = CommaDelimitedFileChecked ? 1 : 0;
+            exportSettings.CreateExcelFile = CreateSpreadsheetFileChecked ? 1 : 0;
+            exportSettings.CreateWebFile = CreateWebFileChecked ? 1 : 0;
+            exportSettings.DoNotColorRowsForExcel = !UseColorChecked;
+            exportSettings.DoNotColorRowsForWeb = !UseColorChecked;
+            exportSettings.InsertBoldLinesBetweenSections = BoldLines;
+            exportSettings.NumberOfrowsPerColorForExcel = RowNumber;
+            exportSettings.NumberOfrowsPerColorForWeb = RowNumber;
+            exportSettings.OutputFileNameWithoutExtension = SubmittalData;
+            exportSettings.UseColorForExcel = UseColorChecked;
+            exportSettings.UseColorForWeb = UseColorChecked;
+            xmlRepo.SaveExportSettings(exportSettings, "Software\\SpecsIntact\\FrontEnd\\Export Submittal Register");
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
       EvaluateInputData = ValidateData;
     }
 
-  private bool createWebSiteChecked;
+  private bool createWebFileChecked;
     private bool useColorNone;
     private bool useColorChecked;
     private bool useColor;
@@ -69,12 +69,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
     public bool CreateWebFileChecked
     {
-      get { return createWebSiteChecked; }
+      get { return createWebFileChecked; }
       set
       {
-        if (createWebSiteChecked == value)
+        if (createWebFileChecked == value)
           return;
-        createWebSiteChecked = value;
+        createWebFileChecked = value;
         OnPropertyChanged("CreateWebFileChecked");
         NotifyPropertyChanged(() => IsWebOrCVSSelected);
       }
@@ -341,7 +341,6 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
     public void ParameterInfo(WindowParameterPasser p)
     {
-      parentWindowInfo = new WindowParameterPasser();
       parentWindowInfo = p;
       WinTitle = "Export Tailoring Options for " + parentWindowInfo.JoborMasterName;
       RowNumber = 1;
@@ -587,10 +586,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
           ErrorLog.LogException(e.Message);
           overwrite = MessageBoxResult.Cancel;
           message = e.Message.Replace("The process", "SpecsIntact");
-          const string msgCap1 = "SpecsIntact";
           buttons = MessageBoxButton.OK;
           icon = MessageBoxImage.Hand;
-          MsgBox(message, msgCap1, buttons, icon);
+          MsgBox(message, msgCap, buttons, icon);
           return;
         }        
       }

@@ -377,7 +377,6 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         // and set the Tooltips accordingly
         public void ParameterInfo(WindowParameterPasser p)
         {
-            this.parentWindowInfo = new WindowParameterPasser();
             this.parentWindowInfo = p;
             SearchBoxTooltip = "Enter the name or title to search for";
             OKButtonTooltip = "Search for a project with the name or title entered in the Search area";

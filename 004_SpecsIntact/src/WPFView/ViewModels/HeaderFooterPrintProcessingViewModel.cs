@@ -1002,8 +1002,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         private MessageBoxResult MsgBox(string msg, string caption, MessageBoxButton buttons, MessageBoxImage icon)
         {
-            var x = this.dialogService.ShowMessageBox(this, msg, caption, buttons, icon);
-            return x;
+            return this.dialogService.ShowMessageBox(this, msg, caption, buttons, icon);
         }
 
         private void UpdateLine(int line)

@@ -281,8 +281,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             var workingDirecRepo = new WorkingDirectoryRepository();
             List<WorkingDirectory> wDirList = workingDirecRepo.GetActive();
             this.DirectoryList = new ObservableCollection<WorkingDirectory>(wDirList);
-            var defaultItem = wDirList.FirstOrDefault(y => y.IsDefaultDirectory == true);
-            this.SelectedDirectory = defaultItem;
+            this.SelectedDirectory = wDirList.FirstOrDefault(y => y.IsDefaultDirectory == true);
         }
 
         /// <summary>
@@ -426,9 +425,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         else
                         {
                             // Check for duplicates
-                            var NameWithoutParentheses = NewJobName.ToUpper();
+                            var upperName = NewJobName.ToUpper();
                             var projectRepo = new ProjectRepository();
-                            foreach (Msg msg in projectRepo.CheckForDuplicateName(NameWithoutParentheses, sType,true))
+                            foreach (Msg msg in projectRepo.CheckForDuplicateName(upperName, sType,true))
                             {
                                 listMsgs.Add(msg);
                             }

@@ -335,17 +335,17 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         
         private bool CheckFileExists(string fullPath)
         {
-            bool bSuccess = false;
+            bool bExists = false;
 
             if (File.Exists(fullPath))
             {
-                bSuccess = true;
+                bExists = true;
                 string message = "A template named " + this.TemplateName + " already exists in the destination Working Directory " + this.SelectedWorkingDirectory.Path;
                 message += "\n\nPlease enter a different template name or choose a different Working Directory.";
                 dialogService.ShowMessageBox(this , message,
                             "New SI Document Template", MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            return bSuccess;
+            return bExists;
         }
     }
 }

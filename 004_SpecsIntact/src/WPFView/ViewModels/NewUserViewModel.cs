@@ -104,7 +104,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             //Check the Documents folder to see if it's been relocated to One Drive
             var docFolderPath = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            if (docFolderPath.ToString().ToLower().Contains("onedrive"))
+            if (docFolderPath.ToLower().Contains("onedrive"))
             {
                 return true;
             }

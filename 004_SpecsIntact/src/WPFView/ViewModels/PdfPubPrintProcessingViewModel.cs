@@ -762,8 +762,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             GhostScriptEnabled = false;
             if (PublishToPDFChecked)
             {
-                bool ghostScriptFound = gswrapper.CheckForGhostscript();
-                GhostScriptEnabled = ghostScriptFound;
+                GhostScriptEnabled = gswrapper.CheckForGhostscript();
             }
         }
 

@@ -33,7 +33,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private int selectedTabIndex;
 
         private List<Tab> tabList;
-        private Tab tabHidden0, tabHidden1, tabHidden2;
+        private Tab hiddenSectionsTab, hiddenReportsTab, hiddenOtherDocumentsTab;
         private string winTitle;
 
         private ObservableCollection<String> printers;
@@ -1113,16 +1113,16 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             {
                 SelectedTab = TabList.Single(y => y.Name == "Options");
                 SaveSettingsEnabled = false;
-                tabHidden0 = TabList.Single(y => y.Name == "Sections");
-                tabHidden1 = TabList.Single(y => y.Name == "Reports");
-                tabHidden2 = TabList.Single(y => y.Name == "Other Documents");
+                hiddenSectionsTab = TabList.Single(y => y.Name == "Sections");
+                hiddenReportsTab = TabList.Single(y => y.Name == "Reports");
+                hiddenOtherDocumentsTab = TabList.Single(y => y.Name == "Other Documents");
                 TabList.RemoveAt(2);    //Removes "Other Documents"
                 TabList.RemoveAt(1);    //Removes "Reports"
                 TabList.RemoveAt(0);    //Removes "Sections"
             }
             else if (IsMaster)    //Other Docs not For Masters
             {
-                tabHidden2 = TabList.Single(y => y.Name == "Other Documents");
+                hiddenOtherDocumentsTab = TabList.Single(y => y.Name == "Other Documents");
                 TabList.RemoveAt(2);    //Removes "Other Documents"
             }
 
@@ -1485,16 +1485,16 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         }
         private void SetPrinter(String printerName)
         {
-            ApplicationSettingRepository appSettings = new ApplicationSettingRepository();
+            ApplicationSettingRepository appSettingRepository = new ApplicationSettingRepository();
             SIPrintJobWrapper prtJob = new SIPrintJobWrapper("Printjob32.dll");
 
             if (printerName != Defaults.printInfo.Device)
             {
                 //changing printer, so let PrintJob handle settings
                 prtJob.SetPrintInfo(printerName, ref Defaults.printInfo);
-                if ((bool)(appSettings.GetSingleSetting("KeepLastSelectedPrinter")))
+                if ((bool)(appSettingRepository.GetSingleSetting("KeepLastSelectedPrinter")))
                 {
-                    appSettings.SaveSingleSetting("Last Used Printer", printerName);
+                    appSettingRepository.SaveSingleSetting("Last Used Printer", printerName);
                 }
             }
         }
@@ -1881,8 +1881,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         // Report progress as a percentage of the total task.
         private void BackgroundWorkerPDFPub_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            int pdfPubPr = e.ProgressPercentage;
-            pdfPubPrintProcessingVM.PublishingProgress = pdfPubPr;
+            pdfPubPrintProcessingVM.PublishingProgress = e.ProgressPercentage;
             return;
         }
         // Worker thread completed.
@@ -1929,8 +1928,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 }
                 WordPrintProcessingVM.RefreshSectionList(0);
 
-                var wordPath = new System.Tuple<Project, PrintProcess, PRTFORMAT, List<Section>>(proj, pp, prtFormat, sections);
-                StartBackgroundWorkerWordPub(wordPath);
+                var wordPublishArgs = new System.Tuple<Project, PrintProcess, PRTFORMAT, List<Section>>(proj, pp, prtFormat, sections);
+                StartBackgroundWorkerWordPub(wordPublishArgs);
 
                 SelectedTab = TabList.Single(y => y.Name == "Word Publish");
             }
@@ -1940,7 +1939,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 OnRequestClose(retVal);
             }
         }
-        public void StartBackgroundWorkerWordPub(System.Tuple<Project, PrintProcess, PRTFORMAT, List<Section>> wordPath)
+        public void StartBackgroundWorkerWordPub(System.Tuple<Project, PrintProcess, PRTFORMAT, List<Section>> wordPublishArgs)
         {
             Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
@@ -1958,7 +1957,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             backgroundWorkerWordPublish.WorkerSupportsCancellation = true;
 
             // Kick off the worker thread to Publish to Word path
-            backgroundWorkerWordPublish.RunWorkerAsync(wordPath);
+            backgroundWorkerWordPublish.RunWorkerAsync(wordPublishArgs);
         }
         private void BackgroundWorkerWordPub_DoWork(object sender,
             DoWorkEventArgs e)

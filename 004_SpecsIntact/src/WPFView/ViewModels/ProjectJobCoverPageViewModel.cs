@@ -716,7 +716,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 // Creates a PDF file.
                 try
                 {
-                    File.Copy(AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\Images\\SICoverPage.pdf", filename);
+                    File.Copy(AppDomain.CurrentDomain.BaseDirectory + "\\Images\\SICoverPage.pdf", filename);
                 }
                 catch (Exception ex)
                 {

@@ -347,7 +347,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         public void ShowHelp()
         {
-            ContextHelpID topic = 0;
+            ContextHelpID topic = ContextHelpID.NULL;
             if (this.param.BtnClicked == "Properties")
             {
                 if (this.SelectedTab.Name == "General")
@@ -438,7 +438,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 {
                     string contract = this.newJobGeneralViewModel.JobContract;
                     string location = this.newJobGeneralViewModel.JobLocation;
-                    string MasterStr = ((Project)this.newJobGeneralViewModel.SelectedMaster).Name;
+                    string MasterStr = this.newJobGeneralViewModel.SelectedMaster.Name;
                     dirProps = new JobProperties(name, createDate, jobTitle, contract, location, source, path, MasterStr, useUFGS);
 
                     // now add the Job specific properties:

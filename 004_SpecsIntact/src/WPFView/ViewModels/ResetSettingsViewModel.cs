@@ -234,9 +234,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                     registry.ReadOurRegistryString("FrontEnd", "Working Directories", "Default Directory");
                                 if (!string.IsNullOrEmpty(defaultWorkingDirectory))
                                 {
-                                    string templateToBeCopied = Path.Combine(defaultWorkingDirectory, @"Template\wSection");
+                                    string templateDestination = Path.Combine(defaultWorkingDirectory, @"Template\wSection");
                                     string templateOriginal = Path.Combine(oldTemplateLocation, "wSection");
-                                    this.CopyFiles(templateOriginal, templateToBeCopied);
+                                    this.CopyFiles(templateOriginal, templateDestination);
                                 }
                             }
                         }

@@ -239,7 +239,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         public void AddTemplateToJob()
         {
             bool retCode = true;
-            bool retCode2 = true;
+            bool allAdded = true;
             List<Template> sectionsToAdd = new List<Template>();
             JobRepository jobRepo = new JobRepository();
             if (selectedTemplates.Count > 0)
@@ -251,24 +251,24 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     retCode = jobRepo.AddTemplateToJob(template, parentWindowInfo.SelectedProject);
                     if (!retCode)
                     {
-                        retCode2 = retCode;
+                        allAdded = retCode;
                     }
                 }
             }
-            if (!retCode2 || parentWindowInfo.ApplicationSettings.ConfirmFileOps)
+            if (!allAdded || parentWindowInfo.ApplicationSettings.ConfirmFileOps)
             {
                 string msg = string.Empty;
                 string caption = string.Empty;
-                MessageBoxImage msgIcon = retCode2 ? MessageBoxImage.Asterisk : MessageBoxImage.Hand;
+                MessageBoxImage msgIcon = allAdded ? MessageBoxImage.Asterisk : MessageBoxImage.Hand;
                 if (sectionsToAdd.Count == 1) // If user selected one section
                 {
                     msg = $"Template {sectionsToAdd.FirstOrDefault().Name}" + (retCode ? " successfully" : " not") + " added";
-                    caption = retCode2 ? "Template Added" : "Template Not Added";
+                    caption = allAdded ? "Template Added" : "Template Not Added";
                 }
                 else // If user selected zero or more than 1 section 
                 {
-                    msg = retCode2 ? $"{sectionsToAdd.Count} Templates successfully copied" : "Not all Templates were copied successfully";
-                    caption = retCode2 ? "Templates Added" : "Not All Templates Added";
+                    msg = allAdded ? $"{sectionsToAdd.Count} Templates successfully copied" : "Not all Templates were copied successfully";
+                    caption = allAdded ? "Templates Added" : "Not All Templates Added";
                 }
                 dialogService.ShowMessageBox(this, msg, caption, MessageBoxButton.OK, msgIcon);
             }
@@ -277,12 +277,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             if(SelectedTemplate != null)
             {
-                string editorPath = SelectedTemplate.Path;
+                string templatePath = SelectedTemplate.Path;
                 string arguments = string.Empty; ;
                 CancelText = "Close";
-                if (!Launch.Editor(editorPath, arguments, (IntPtr)0))
+                if (!Launch.Editor(templatePath, arguments, IntPtr.Zero))
                 {
-                    dialogService.ShowMessageBox(this, $"We apologize, but SpecsIntact encountered an error trying to open the file:\n{editorPath}.\n\n" +
+                    dialogService.ShowMessageBox(this, $"We apologize, but SpecsIntact encountered an error trying to open the file:\n{templatePath}.\n\n" +
                           "If this condition recurs, please contact SpecsIntact " + "technical support.",
                           "Error Opening File", MessageBoxButton.OK, MessageBoxImage.Error);
                 }

@@ -504,13 +504,13 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             try
             {
-                string section = Defaults.siUFGSCCRMain;
+                string ccrUrl = Defaults.siUFGSCCRMain;
                 if (this.SectionPropertiesVM.SelectedSection != null)
                 {
-                    section = string.Format("{0}{1}", Defaults.siUFGSCCRSection, this.SectionPropertiesVM.SelectedSection.Name.Trim());
+                    ccrUrl = string.Format("{0}{1}", Defaults.siUFGSCCRSection, this.SectionPropertiesVM.SelectedSection.Name.Trim());
                 }
 
-                Launch.OpenWebURL(section);
+                Launch.OpenWebURL(ccrUrl);
             }
             catch (Exception ex)
             {
@@ -1024,7 +1024,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         private bool ValidateData(out List<Msg> listMsgs)
         {
             listMsgs = new List<Msg>();
-            bool bSuccessfulSave = true;
+            bool bValid = true;
 
             try
             {
@@ -1033,7 +1033,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     if (this.SectionPropertiesVM.SectionTitle.Length > 299)
                     {
                         listMsgs.Add(new Msg(string.Format("Section titles are limited to {0} characters. Please shorten the Section title.", 299), MsgCategory.FatalError));
-                        bSuccessfulSave = false;
+                        bValid = false;
                     }
                     else if (this.SectionPropertiesVM.SectionTitle.Length > 64)
                     {
@@ -1043,7 +1043,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     if (this.SectionPropertiesVM.SectionTitle.Contains("^"))
                     {
                         listMsgs.Add(new Msg("Section title cannot contain caret symbols (^). Please remove any caret symbols from the Section title.", MsgCategory.FatalError));
-                        bSuccessfulSave = false;
+                        bValid = false;
                     }
                 }
 
@@ -1052,13 +1052,13 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     if (this.SectionCommentsVM.Summary.Length > 100)
                     {
                         listMsgs.Add(new Msg(string.Format("Section summary comments are limited to {0} characters. Please shorten the Section summary.", 100), MsgCategory.FatalError));
-                        bSuccessfulSave = false;
+                        bValid = false;
                     }
 
                     if (this.SectionCommentsVM.Summary.Contains("^"))
                     {
                         listMsgs.Add(new Msg("Section summary comments cannot contain caret symbols (^). Please remove any caret symbols from the Section summary.", MsgCategory.FatalError));
-                        bSuccessfulSave = false;
+                        bValid = false;
                     }
                 }
 
@@ -1067,7 +1067,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     if (this.SectionPropertiesVM.SectionScope.Contains("^"))
                     {
                         listMsgs.Add(new Msg("Section scope cannot contain caret symbols (^). Please remove any caret symbols from the Section scope.", MsgCategory.FatalError));
-                        bSuccessfulSave = false;
+                        bValid = false;
                     }
                 }
 
@@ -1076,7 +1076,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     if (this.SectionPropertiesVM.SelectedSpecifierText.Contains("^"))
                     {
                         listMsgs.Add(new Msg("Section specifier names cannot contain caret symbols (^). Please remove any caret symbols from your Section specifier.", MsgCategory.FatalError));                     
-                        bSuccessfulSave = false;
+                        bValid = false;
                     }
                 }
                 
@@ -1090,12 +1090,12 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             }
             catch (Exception ex)
             {
-                bSuccessfulSave = false;
+                bValid = false;
                 ErrorLog.LogException(ex);
                 dialogService.ShowMessageBox(this, ex.Message, "Section Properties", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
 
-            return bSuccessfulSave;
+            return bValid;
         }
     }
 }

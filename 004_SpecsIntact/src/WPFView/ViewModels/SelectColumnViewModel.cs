@@ -288,11 +288,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
 	  const string keyPath = @"Software\SpecsIntact\FrontEnd\Columns";
 	  RegistryFunctions regFunc = new RegistryFunctions();
-	  string colorKey = regFunc.GetSingleKeyValue(keyPath, keyName, "");
+	  string columnsValue = regFunc.GetSingleKeyValue(keyPath, keyName, "");
 
-	  if (!string.IsNullOrEmpty(colorKey))
+	  if (!string.IsNullOrEmpty(columnsValue))
 	  {  //We found the columns key so set the value in KeyVals
-		keyVals = colorKey;
+		keyVals = columnsValue;
       }
       else if (!Defaults.DefaultFrontEndColumns.TryGetValue(keyName, out keyVals))
       {
@@ -308,10 +308,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         if (i % 2 == 0)
 		{
 		  DisplayColumns column = new DisplayColumns();
-		  column.Name = colValues[i].ToString() == "Path to Project" ? "Working Directory" : colValues[i].ToString(); //Verify getting right column names for Section Nodes
+		  column.Name = colValues[i] == "Path to Project" ? "Working Directory" : colValues[i]; //Verify getting right column names for Section Nodes
 		  column.Position = position;
 		  column.Visibility = true;
-          column.Width = colValues[i + 1].ToString();
+          column.Width = colValues[i + 1];
 		  column.ToolTip = "Select to display " + column.Name + " column for " + keyName;
           colsInOrder.Add(column);
           position++;
@@ -327,8 +327,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
 		foreach (var col in cols)
 		{
-		    var propertyName = colsInOrder.Find(x => x.Name == col);
-		    if (propertyName == null)
+		    var existingColumn = colsInOrder.Find(x => x.Name == col);
+		    if (existingColumn == null)
 		    {
 		        DisplayColumns column = new DisplayColumns();
 		        column.Name = col == "Path to Project" ? "Working Directory" : col;

@@ -538,8 +538,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             get
             {
-                string ffcb = "_" + cancelButtonText;
-                return ffcb;
+                return "_" + cancelButtonText;
             }
             set
             {
@@ -795,11 +794,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             foreach (CultureInfo cInfo in CultureInfo.GetCultures(CultureTypes.SpecificCultures))
             {
                 regionNames = new RegionInfo(cInfo.Name);
-                ourCountries.Add(regionNames.DisplayName.ToString());
+                ourCountries.Add(regionNames.DisplayName);
             }
 
-            List<string> ourList = ourCountries.OrderBy(names => names).Distinct().ToList();
-            return ourList;
+            return ourCountries.OrderBy(names => names).Distinct().ToList();
         }
 
         /// <summary>
@@ -890,17 +888,17 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         /// </summary>
         private void EmailCr()
         {
-            bool retval = PromptToSave("emailing");  //if user clicks No, this boolean is false which stops further functionality
+            bool bSaved = PromptToSave("emailing");  //if user clicks No, this boolean is false which stops further functionality
 
-            string tempFile = string.Empty;
-            if (retval)
+            string errorLogPath = string.Empty;
+            if (bSaved)
             {
                 if (IncludedErrorLogChecked)
                 {
-                    tempFile = ErrorLog.ErrLogPath;
+                    errorLogPath = ErrorLog.ErrLogPath;
                 }
                 string crPath = Path.Combine(currentCRPath, Title.Denullify() + ".tpl");
-                if (Lorvavex.Solveno.SIExplorer.WPFView.Email.MAPImailCR(crPath, tempFile, TypeIsEnhancement) < 1)
+                if (Lorvavex.Solveno.SIExplorer.WPFView.Email.MAPImailCR(crPath, errorLogPath, TypeIsEnhancement) < 1)
                 {
                     if (File.Exists(crPath))
                     {
@@ -953,7 +951,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             catch (Exception ex)
             {
                 ErrorLog.LogException(ex.Message);
-                string msg = string.Format("We apologize, but SpecsIntact encountered an unexpected error, {0}, attempting to save this Change Request.  Please contact SpecsIntact support.", ex.Message.ToString());
+                string msg = string.Format("We apologize, but SpecsIntact encountered an unexpected error, {0}, attempting to save this Change Request.  Please contact SpecsIntact support.", ex.Message);
                 dialogService.ShowMessageBox(this, msg, "Error Saving Change Request", MessageBoxButton.OK, MessageBoxImage.Error);
                 saved = false;
             }
@@ -1068,8 +1066,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 IPrintProcessRepository repo = new PrintProcessRepository();
                 PRTFORMAT pr = new PRTFORMAT();
-                string dummyN = Path.GetFileNameWithoutExtension(path) + ".pdf";
-                if (File.Exists(path) && repo.PrintSIXMLFile(path, pr, true, dummyN, string.Empty, string.Empty, string.Empty, "|Page {page}|"))
+                string pdfName = Path.GetFileNameWithoutExtension(path) + ".pdf";
+                if (File.Exists(path) && repo.PrintSIXMLFile(path, pr, true, pdfName, string.Empty, string.Empty, string.Empty, "|Page {page}|"))
                 {
                     retVal = true;
                     CancelButtonText = "Close";

@@ -369,7 +369,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         {
                             if (chk != null)
                             {
-                                child.IsChecked = (bool)chk;
+                                child.IsChecked = chk;
                             }
                             else
                             {
@@ -487,10 +487,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
 
                     var sectioncountchecked = Division.Children.Where(y => y.IsChecked == true).Count();
-                    var sectioncountunchecked = Division.Children.Where(y => y.IsChecked == null).Count();
+                    var sectioncountpartial = Division.Children.Where(y => y.IsChecked == null).Count();
                     var sectionscount = Division.Children.Count();
 
-                    if (sectioncountchecked == 0 && sectioncountunchecked == 0)
+                    if (sectioncountchecked == 0 && sectioncountpartial == 0)
                     {
                         Division.IsChecked = false;
                     }
@@ -513,11 +513,11 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             if (this.SelectedTreeItem != null && this.SelectedTreeItem.ItemLevelName == "Section")
             {
-                string scope = $@"{this.selectedTreeItem.SectionsPath.Trim()}\{this.selectedTreeItem.Name.Trim()}.sec";
+                string sectionFilePath = $@"{this.selectedTreeItem.SectionsPath.Trim()}\{this.selectedTreeItem.Name.Trim()}.sec";
 
-                if (!Lorvavex.Solveno.SIExplorer.Common.Launch.Editor(scope))
+                if (!Lorvavex.Solveno.SIExplorer.Common.Launch.Editor(sectionFilePath))
                 {
-                    this.Parent.DialogService.ShowMessageBox(this.Parent, $"We apologize, but SpecsIntact encountered an error trying to open the file:\n{scope}.\n\nIf this condition recurs, please contact SpecsIntact technical support.", "Error Opening File", MessageBoxButton.OK, MessageBoxImage.Error);
+                    this.Parent.DialogService.ShowMessageBox(this.Parent, $"We apologize, but SpecsIntact encountered an error trying to open the file:\n{sectionFilePath}.\n\nIf this condition recurs, please contact SpecsIntact technical support.", "Error Opening File", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }

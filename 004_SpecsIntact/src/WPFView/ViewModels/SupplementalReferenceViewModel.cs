@@ -346,20 +346,20 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         {
             if (this.SelectedListIndex == 0) // Supplemental Address List
             {
-                List<TreeItem> all014260 = Parent.ReferenceProcessingRepository.GetAllAddressLists();
+                List<TreeItem> addressLists = Parent.ReferenceProcessingRepository.GetAllAddressLists();
 
-                if (all014260 != null)
+                if (addressLists != null)
                 {
-                    if (all014260.Count > 0)
+                    if (addressLists.Count > 0)
                     {
-                        this.HasUFGSAddSec = all014260.FindIndex(y => y.Name == "UFGS") != -1;
+                        this.HasUFGSAddSec = addressLists.FindIndex(y => y.Name == "UFGS") != -1;
                         OnPropertyChanged("GenRadioText");
                     }
                     TreeItem uiNoneChoice = new TreeItem("[none]", "Empty List");
                     uiNoneChoice.Path = "[none]";
-                    all014260.Insert(0, uiNoneChoice);
+                    addressLists.Insert(0, uiNoneChoice);
                 }
-                ReferenceLists = all014260;
+                ReferenceLists = addressLists;
 
                 this.IsEditListSelected = true;
                 SelectedReference = 0;
@@ -397,8 +397,8 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 {
                     string sNewAddrFilePath = Path.Combine(this.SupplementalPath, "suppAddr.ref");
                     string sAddressSecPath = string.Empty;
-                    string sMasterUsed = string.Empty;
-                    string sDupeRemoval = this.ReferenceLists[this.SelectedReference].Name;
+                    string sDupeSource = string.Empty;
+                    string sSourceMaster = this.ReferenceLists[this.SelectedReference].Name;
                     string sMasterRefPath = this.ReferencePath;
                     
                     // Generating empty 01 42 00.sec
@@ -427,7 +427,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     else // Generate from a reference list
                     {
                         TreeItem ufgsOne = ReferenceLists.FirstOrDefault(x => x.Name == "UFGS");
-                        if (ufgsOne == null || sDupeRemoval == "UFGS")
+                        if (ufgsOne == null || sSourceMaster == "UFGS")
                         {
                             this.AppSettings = Parent.WPP.ApplicationSettings;
                             if (null != this.AppSettings && !String.IsNullOrEmpty(this.AppSettings.UMRLFolderPath))
@@ -436,7 +436,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                                 if (File.Exists(umrlPath))
                                 {
                                     sAddressSecPath = umrlPath;
-                                    sMasterUsed = "UMRL";
+                                    sDupeSource = "UMRL";
                                 }
                                 else
                                 {
@@ -446,7 +446,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         }
                         else
                         {
-                            sMasterUsed = ufgsOne.Name;
+                            sDupeSource = ufgsOne.Name;
                             sAddressSecPath = Path.Combine(Path.GetDirectoryName(ufgsOne.Path), "01 42 00.sec");
                         }
 
@@ -455,14 +455,14 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                         if (File.Exists(sMasterRefPath))
                         {
-                            if (MasterHasLocalRefs(sDupeRemoval, sMasterUsed))
+                            if (MasterHasLocalRefs(sSourceMaster, sDupeSource))
                             {
                                 bCreateFile = this.CheckForOverwrite(sNewAddrFilePath, "Address");
                                 if (bCreateFile)
                                 {
-                                    if (String.IsNullOrEmpty(sMasterUsed) || String.IsNullOrEmpty(sAddressSecPath) || !AskToEliminateDuplicates(sDupeRemoval, sMasterUsed))
+                                    if (String.IsNullOrEmpty(sDupeSource) || String.IsNullOrEmpty(sAddressSecPath) || !AskToEliminateDuplicates(sSourceMaster, sDupeSource))
                                     {
-                                        sMasterUsed = sAddressSecPath = String.Empty;
+                                        sDupeSource = sAddressSecPath = String.Empty;
                                     }
                                     iAddrCount = new SIPrntProcWrapper().BuildLocalAddressFrom014200Section(sMasterRefPath, sNewAddrFilePath, sAddressSecPath);
                                 }
@@ -474,15 +474,15 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         {
                             uiMsg = String.Format("Master {0} lacks a Section 01 42 00 'Sources for Reference Publications,' " +
                                 "so SpecsIntact could not create a new Supplemental Address List.\n\n" +
-                                "You can select another Master and try again.", sDupeRemoval);
+                                "You can select another Master and try again.", sSourceMaster);
                             bCreateFile = false;
                         }
 
                         if (bCreateFile && iAddrCount > 0)
                         {
                             string uiMsgS = String.Format("SpecsIntact created a new Supplemental Address List with {0} organization{1} from your {2} Master{3}",
-                                            iAddrCount, iAddrCount > 1 ? "s" : "", sDupeRemoval,
-                                            sMasterUsed == string.Empty ? "." : ", after removing duplicate organizations already in the " + sMasterUsed + (sMasterUsed == "UMRL" ? "." : " Address Section 01 42 00."));
+                                            iAddrCount, iAddrCount > 1 ? "s" : "", sSourceMaster,
+                                            sDupeSource == string.Empty ? "." : ", after removing duplicate organizations already in the " + sDupeSource + (sDupeSource == "UMRL" ? "." : " Address Section 01 42 00."));
                             dialogService.ShowMessageBox(this, uiMsgS, "Supplemental Address List Created", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             Parent.CancelButtonText = "Close";
                             Parent.IsOKEnabled = false;
@@ -625,14 +625,14 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             }
         }
 
-        private bool MasterHasLocalRefs(string sMasterUsed, string sDupeRemoval)
+        private bool MasterHasLocalRefs(string sSourceMaster, string sDupeSource)
         {
             bool bGo = false;
-            bool bUFGS = sMasterUsed == "UFGS";
+            bool bUFGS = sSourceMaster == "UFGS";
             uint uiOKGo;
             string siniSetting;
 
-            if (!String.IsNullOrEmpty(sMasterUsed))
+            if (!String.IsNullOrEmpty(sSourceMaster))
             {
                 try
                 {
@@ -645,21 +645,21 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         tdTDOptions = new TaskDialogInterop.TaskDialogOptions();
                         tdTDOptions.MainIcon = TaskDialogInterop.VistaTaskDialogIcon.Information;
                         tdTDOptions.DefaultButtonIndex = bUFGS ? 1 : 0;
-                        tdTDOptions.CommandButtons = new string[] { String.Format("Continue using Master {0}\nUse this Master to generate a Supplemental Address List", sMasterUsed),
+                        tdTDOptions.CommandButtons = new string[] { String.Format("Continue using Master {0}\nUse this Master to generate a Supplemental Address List", sSourceMaster),
                             "Cancel\nSelect another Master or add local addresses before continuing" };
-                        tdTDOptions.Title = String.Format("Master {0} Needs Local Reference Addresses", sMasterUsed);
+                        tdTDOptions.Title = String.Format("Master {0} Needs Local Reference Addresses", sSourceMaster);
                         if (bUFGS)
                         {
                             tdTDOptions.MainInstruction = String.Format("The UFGS (as released) should not be used.\n\nUse the UFGS only if you have added " +
                                 "addresses for your local reference organizations to your UFGS 01 42 00 'Sources for Reference Publications' Section.{0}",
-                                (sDupeRemoval == string.Empty ? "" : "\nYou should also select the option to remove duplicate organizations already found in the " + sDupeRemoval + "."));
+                                (sDupeSource == string.Empty ? "" : "\nYou should also select the option to remove duplicate organizations already found in the " + sDupeSource + "."));
                         }
                         else
                         {
                             tdTDOptions.MainInstruction = String.Format("You are using Master {0}.\n\nIt should contain the addresses for " +
-                                "your local reference-issuing organizations in the 01 42 00 'Sources for Reference Publications' Section.", sMasterUsed);
+                                "your local reference-issuing organizations in the 01 42 00 'Sources for Reference Publications' Section.", sSourceMaster);
                         }
-                        tdTDOptions.Content = String.Format("Do you want to continue with Master {0}?", sMasterUsed);
+                        tdTDOptions.Content = String.Format("Do you want to continue with Master {0}?", sSourceMaster);
                         tdTDOptions.VerificationText = "Remember this answer and use it again next time without asking";
                         dialogService.ShowTaskDialog(this, tdTDOptions, (tdResult) =>
                         {
@@ -684,13 +684,13 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             return bGo;
         }
 
-        private bool AskToEliminateDuplicates(string sDupeRemoval, string sMasterUsed)
+        private bool AskToEliminateDuplicates(string sSourceMaster, string sDupeSource)
         {
             bool bGo = true;
             uint uiRemove;
             string siniSetting;
 
-            if (!String.IsNullOrEmpty(sMasterUsed) && !String.IsNullOrEmpty(sDupeRemoval))
+            if (!String.IsNullOrEmpty(sDupeSource) && !String.IsNullOrEmpty(sSourceMaster))
             {
                 try
                 {
@@ -702,13 +702,13 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                         tdTDOptions = new TaskDialogInterop.TaskDialogOptions();
                         tdTDOptions.MainIcon = TaskDialogInterop.VistaTaskDialogIcon.Information;
-                        tdTDOptions.CommandButtons = new string[] { String.Format("Remove duplicate addresses\nRemove reference addresses already in the {0}", sMasterUsed),
+                        tdTDOptions.CommandButtons = new string[] { String.Format("Remove duplicate addresses\nRemove reference addresses already in the {0}", sDupeSource),
                             "Include duplicates\nYou can manually edit out duplicates later" };
-                        tdTDOptions.Title = "Remove Duplicate Addresses Already in " + sMasterUsed;
+                        tdTDOptions.Title = "Remove Duplicate Addresses Already in " + sDupeSource;
                         tdTDOptions.MainInstruction = String.Format("SpecsIntact can remove organization addresses already in the {0}.\n\n" +
                             "Organization addresses in the {1} should not appear in the Supplemental Address List, " +
-                            "which is for local organization addresses only.", sMasterUsed, sMasterUsed);
-                        tdTDOptions.Content = String.Format("Do you want to remove addresses already in the {0}?", sMasterUsed);
+                            "which is for local organization addresses only.", sDupeSource, sDupeSource);
+                        tdTDOptions.Content = String.Format("Do you want to remove addresses already in the {0}?", sDupeSource);
                         tdTDOptions.VerificationText = "Remember this answer and use it again next time without asking";
                         dialogService.ShowTaskDialog(this, tdTDOptions, (tdResult) =>
                         {

@@ -609,7 +609,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 }
                 else
                 {
-                    tempPath = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal).ToString() + "\\SpecsIntactWD";
+                    tempPath = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\SpecsIntactWD";
 
                     if (FileSystemExplorerService.HasWriteAccessToFolder(tempPath))
                     {
@@ -699,7 +699,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         public void ShowExportTailoringOptions()
         {
-            MessageBoxResult exportExists = MessageBoxResult.None;
+            MessageBoxResult continueAnswer = MessageBoxResult.None;
 
             if (userHasMadeChanges)
             {
@@ -715,10 +715,10 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                 MessageBoxImage icon = MessageBoxImage.Asterisk;
 
-                exportExists = MsgBox(msg, caption, buttons, icon);
+                continueAnswer = MsgBox(msg, caption, buttons, icon);
             }
 
-            if (exportExists == MessageBoxResult.No)
+            if (continueAnswer == MessageBoxResult.No)
             {
                 return;
             }
@@ -963,9 +963,9 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                 }
 
                 // Write out the FrontEnd/Settings/ApplyChecks registry key
-                var sgmlLib2 = new Common.SgmlLibWrapper();
+                var sgmlLib = new Common.SgmlLibWrapper();
 
-                sgmlLib2.WriteOurRegistryString(RegFrontEnd, Settings, ApplyChecks, AutoApplyChecks ? "1" : "0");
+                sgmlLib.WriteOurRegistryString(RegFrontEnd, Settings, ApplyChecks, AutoApplyChecks ? "1" : "0");
 
                 errorMsg = tailorRemoveFileMsg + xmlNotTailoredMsg;
 

@@ -405,19 +405,19 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
 
             //concatinate error messages
-            string worstErrorMessage = String.Empty;
+            string allErrorMessages = String.Empty;
             foreach (Msg m in listMsgs)
             {
-                if (worstErrorMessage.Length > 0)
+                if (allErrorMessages.Length > 0)
                 {
-                    worstErrorMessage += "\n";
+                    allErrorMessages += "\n";
                 }
-                worstErrorMessage += m.Message;
+                allErrorMessages += m.Message;
             }
 
-            if (!String.IsNullOrEmpty(worstErrorMessage))
+            if (!String.IsNullOrEmpty(allErrorMessages))
             {
-                dialogService.ShowMessageBox(this, worstErrorMessage, "Working Directories", MessageBoxButton.OK, MessageBoxImage.Error);
+                dialogService.ShowMessageBox(this, allErrorMessages, "Working Directories", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             if (listMsgs.Count == 0)
             {
