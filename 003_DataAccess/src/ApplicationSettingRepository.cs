@@ -801,13 +801,7 @@ namespace Lorvavex.Solveno.SIExplorer.Data
 
                 if (defaultValue is bool)
                 {
-                    if (!registryApplicationSetting.Item2.ToString().IsNumeric())
-                    {
-                        bool parsed;
-                        return Boolean.TryParse(registryApplicationSetting.Item2.ToString(), out parsed) ? parsed : defaultValue;
-                    }
-                    int.TryParse(registryApplicationSetting.Item2.ToString(), out value);
-                    return value == 1;
+                    return TryParse(registryApplicationSetting.Item2.ToString(), defaultValue);
                 }
                 if (registryApplicationSetting.Item3 == RegistryValueKind.DWord || defaultValue is int)
                 {
