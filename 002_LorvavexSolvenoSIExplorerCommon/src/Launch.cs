@@ -466,12 +466,15 @@ namespace Lorvavex.Solveno.SIExplorer.Common
                             sLocalErrorFile = Path.GetFileNameWithoutExtension(sLocalFileName) + "_ERR.txt";
                         }
                         bool testFile = false;
-                        while (!testFile)
+                        bool downloading = true;
+                        // stop waiting once SIDownload.exe has ended without writing either file
+                        while (!testFile && downloading)
                         {
+                            downloading = Process.GetProcessesByName("SIDownload").Length > 0;
                             System.Threading.Thread.Sleep(2000);
                             testFile = IsFileReady(sLocalFileName, sLocalFolder, sLocalErrorFile);
                         }
-                        iResult = 1;
+                        iResult = testFile ? 1 : 0;
                     }
                 }
                 catch (Exception ex)

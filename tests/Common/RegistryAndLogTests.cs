@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Lorvavex.Solveno.SIExplorer.Common;
 using Microsoft.Win32;
 using Xunit;
@@ -76,6 +77,30 @@ namespace SpecsIntact.Tests.Common
             Assert.Equal("1", this.registry.ReadOurRegistryString("FrontEnd", "Settings", Defaults.siSearchWholeWord));
             Assert.Equal("1", this.registry.ReadOurRegistryString("FrontEnd", "Settings", Defaults.siSearchExRedlines));
             Assert.Equal("0", this.registry.ReadOurRegistryString("FrontEnd", "Settings", Defaults.siReplaceAll));
+        }
+
+        [Fact]
+        public async Task Launch_WaitsForTheDownloadedFile_AndStopsWhenTheDownloaderEndedWithoutIt()
+        {
+            // No SIDownload.exe runs here. The code names the file the Windows way: folder\UFGS_M.zip.
+            string folder = Path.Combine(Path.GetTempPath(), "si-download-" + Guid.NewGuid().ToString("N"));
+            string zip = folder + @"\UFGS_M.zip";
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllBytes(zip, new byte[10]);
+                Assert.Equal(1, Launch.CheckSIDownload(folder, "UFGS_M.zip"));
+
+                File.Delete(zip);
+                var wait = Task.Run(() => Launch.CheckSIDownload(folder, "UFGS_M.zip"));
+                Assert.Same(wait, await Task.WhenAny(wait, Task.Delay(TimeSpan.FromSeconds(30))));
+                Assert.Equal(0, await wait);
+            }
+            finally
+            {
+                File.Delete(zip);
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
