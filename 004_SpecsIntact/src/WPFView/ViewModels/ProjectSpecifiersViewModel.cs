@@ -25,7 +25,6 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             this.NewJobGeneralVM = newJobGeneralViewModel;
             this.IsCurrentMasterFormat = isCurrentMasterFormat;
             LoadSpecifiers();
-            DivisionSpecifiersList.CollectionChanged += DivisionSpecifiersList_CollectionChanged;
             iLastModifiedNdx = -1;
             iSelectedIndex = -1;
         }
@@ -172,6 +171,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
         public void LoadSpecifiers()
         {
             DivisionSpecifiersList = new TrulyObservableCollection<Data.Division>(divisionRepository.GetDivisionSpecifiersForJob(SelectedSpecifiers, IsCurrentMasterFormat));
+            DivisionSpecifiersList.CollectionChanged += DivisionSpecifiersList_CollectionChanged;
             NotifyPropertyChanged(() => DivisionSpecifiersList);
         }
 
