@@ -172,7 +172,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
         #region Private Fields
 
-        private List<Master> mastersToRemoveWhenWorkingDirectoryIsRemoved;
+        private List<Master> mastersToRemoveWhenWorkingDirectoryIsRemoved = new List<Master>();
         #endregion
 
 
@@ -303,14 +303,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                     }
 
                     MasterRepository MR = new MasterRepository();
-                    mastersToRemoveWhenWorkingDirectoryIsRemoved = MR.SearchPath(wdToRemove.Path);
-                    if(mastersToRemoveWhenWorkingDirectoryIsRemoved.Count > 0)
-                    {
-                        foreach(Master m in mastersToRemoveWhenWorkingDirectoryIsRemoved)
-                        {
-                            MR.Remove(m);
-                        }
-                    }
+                    mastersToRemoveWhenWorkingDirectoryIsRemoved.AddRange(MR.SearchPath(wdToRemove.Path));
 
                     SelectedWorkingDirectory = DefaultWorkingDirectory;
                     OnPropertyChanged("WorkingDirectories");
@@ -366,6 +359,14 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
             }
 
             workingDirectoryRepository.SaveChanges(this.WorkingDirectories.ToList());
+
+            // the masters of a disconnected working directory are disconnected only when the change is saved
+            MasterRepository MR = new MasterRepository();
+            foreach (Master m in mastersToRemoveWhenWorkingDirectoryIsRemoved)
+            {
+                MR.Remove(m);
+            }
+            mastersToRemoveWhenWorkingDirectoryIsRemoved.Clear();
         }
         public void ShowHelp()
         {
@@ -484,7 +485,6 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
 
                         } else
                         {
-                            mastersToRemoveWhenWorkingDirectoryIsRemoved = allMasters;
                             //present message box to user asking to confirm
                             if (allMasters.Count == 1)
                             {
@@ -509,10 +509,7 @@ namespace Lorvavex.Solveno.SIExplorer.WPFView.ViewModels
                         if(result == MessageBoxResult.Yes)
                         {
                             removeWD = true;
-                            foreach (Master m in allMasters)
-                            {
-                                MR.Remove(m);
-                            }
+                            mastersToRemoveWhenWorkingDirectoryIsRemoved.AddRange(allMasters);
 
                         }
                     } else
